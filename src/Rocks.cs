@@ -1,0 +1,79 @@
+using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace BRIRIVO
+{
+    /// <summary>
+    /// Holds the 16 rock sets and their matching "hit" masks; the index of one always selects the
+    /// other.
+    /// </summary>
+    class Rocks
+    {
+        int selectedIndex;
+        int length = 0;
+        Texture2D[] rocksTextures;
+        Texture2D[] rocksMaskTextures;
+        bool hasrChanged;
+
+        public Texture2D[] rocks
+        {
+            get { return this.rocksTextures; }
+            set { this.rocksTextures = value; }
+        }
+        public Texture2D[] rocksMask
+        {
+            get { return rocksMaskTextures; }
+            set { rocksMaskTextures = value; }
+        }
+        public bool hasChanged
+        {
+            get { return hasrChanged; }
+            set { hasrChanged = value; }
+        }
+        public int SelectedIndex
+        {
+            get { return selectedIndex; }
+            set
+            {
+                // Values at or past the unlocked count wrap to 0 and negatives wrap to the last
+                // unlocked set, so stepping with ++ or -- cycles.
+                if (value < length)
+                    selectedIndex = value;
+                else
+                    selectedIndex = 0;
+                if (value < 0)
+                    selectedIndex = length-1;
+                // Set on every assignment, even to the same index; consumers are expected to clear
+                // it.
+                hasrChanged = true;
+            }
+        }
+        public Rocks(Game game)
+        {
+            hasChanged = false;
+            rocks = new Texture2D[16];
+            rocksMask = new Texture2D[16];
+            // All 16 sets count as selectable until the first Draw narrows this, so the random
+            // pick below can land on a locked set.
+            length = rocks.Length;
+            for (int i = 0; i < rocks.Length; i++)
+            {
+                rocks[i] = game.Content.Load<Texture2D>("Tank\\Rocks\\rocks" + i);
+                rocksMask[i] = game.Content.Load<Texture2D>("Tank\\Rocks\\rocks" + i + "hit");
+            }
+
+            SelectedIndex = GameHelper.Random.Next(rocks.Length);
+        }
+        public void Draw(SpriteBatch spriteBatch)
+        {
+            // The last two sets need award 2. Locking only limits the next selection; a set
+            // already chosen stays shown.
+            if (Main.Awards.Awards[2].isUnlocked)
+                length = rocks.Length;
+            else
+                length = rocks.Length - 2;
+            spriteBatch.Draw(rocks[selectedIndex], new Rectangle(0, 0, rocks[SelectedIndex].Width, rocks[SelectedIndex].Height), Color.White);
+        }
+    }
+}
