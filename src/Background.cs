@@ -20,7 +20,7 @@ namespace BRIRIVO
             {
                 // Wraps like Rocks: past the end goes to 0, negative goes to the last unlocked
                 // one.
-                if (value < length)
+                if (value < length || value < backgrounds.Length && Main.Awards.Awards[3].isUnlocked)
                     selectedIndex = value;
                 else
                     selectedIndex = 0;

@@ -33,10 +33,10 @@ namespace BRIRIVO
         public void Update(GameTime gameTime)
         {
             // With one texture the frame counter passes 1 after about 1/15 s and resets to 0, so
-            // (int)iAniFrame stays at 0 or 1.
+            // (int)iAniFrame stays at 0.
             speed = 15* (float)gameTime.ElapsedGameTime.TotalSeconds;
             iAniFrame += speed;
-            if (iAniFrame > caustics.Count())
+            if (iAniFrame >= caustics.Count())
                 iAniFrame = 0;
 
             // At 0.1 per second, scrollY moves 0.1 texture units per second and scrollX 1/55 of

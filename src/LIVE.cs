@@ -116,6 +116,7 @@ namespace BRIRIVO
         {
             this.HostGamerTag = HostGamerTag;
             Result = "";
+            GameHelper.storageDeviceManager.DeviceSelected += storageDeviceManager_DeviceSelected;
         }
 
         public override void Initialize()
@@ -159,7 +160,7 @@ namespace BRIRIVO
                 return false;
 
             // If we are checking for a session type that requires being signed in to LIVE then check it
-            if (NetworkSessionComponent.IsOnlineSessionType(NetworkSessionType.PlayerMatch))
+            if (IsOnlineSessionType(NetworkSessionType.PlayerMatch))
             {
                 // Is I am not signet in to LIVE set to offline;
                 if (!gamer.IsSignedInToLive)
@@ -684,7 +685,7 @@ namespace BRIRIVO
         {
             try
             {
-                IEnumerable<SignedInGamer> gamers = NetworkSessionComponent.ChooseGamers(NetworkSessionType.PlayerMatch, playerIndex);
+                IEnumerable<SignedInGamer> gamers = ChooseGamers(NetworkSessionType.PlayerMatch, playerIndex);
 
                 // The arguments are: up to 31 gamers, with no private slots and no session
                 // properties. Completion is handled through ThreadSession polling rather than a
@@ -747,7 +748,7 @@ namespace BRIRIVO
         {
             try
             {
-                IEnumerable<SignedInGamer> gamers = NetworkSessionComponent.ChooseGamers(NetworkSessionType.PlayerMatch, playerIndex);
+                IEnumerable<SignedInGamer> gamers = ChooseGamers(NetworkSessionType.PlayerMatch, playerIndex);
 
                 IAsyncResult result = NetworkSession.BeginFind(NetworkSessionType.PlayerMatch, gamers, null, null, null);
 

@@ -11,7 +11,6 @@ using System.Threading;
 using System.Diagnostics;
 using System.IO.Compression;
 using System.IO;
-using ShooterGame;
 using System.Text;
 
 namespace BRIRIVO

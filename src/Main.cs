@@ -2003,9 +2003,9 @@ namespace BRIRIVO
                         break;
 
                     case "Skulls":
-                        // Index 13 and index 9 below are the feature and wallpaper unlocked by
-                        // these awards; the numbers must match the content order.
-                        rocks.SelectedIndex = 13;
+                        // Index 14 and index 9 below are the first feature and the wallpaper unlocked
+                        // by these awards; the setters count them as soon as the award is unlocked.
+                        rocks.SelectedIndex = 14;
                         break;
 
                     case "Bubble Wall":

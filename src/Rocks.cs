@@ -38,7 +38,7 @@ namespace BRIRIVO
             {
                 // Values at or past the unlocked count wrap to 0 and negatives wrap to the last
                 // unlocked set, so stepping with ++ or -- cycles.
-                if (value < length)
+                if (value < length || value < rocks.Length && Main.Awards.Awards[2].isUnlocked)
                     selectedIndex = value;
                 else
                     selectedIndex = 0;
