@@ -37,11 +37,6 @@ namespace BRIRIVO
             get { return position; }
             set { position = value; }
         }
-        public int ButtonID
-        {
-            get { return buttonid; }
-            set { buttonid = value; }
-        }
         public string Name
         {
             get { return name; }
@@ -52,7 +47,7 @@ namespace BRIRIVO
         {
             // The file name keeps the constructor shape of Button; an entry is drawn as text only,
             // the selected one in the selected font.
-            this.ButtonID = buttonID;
+            this.buttonid = buttonID;
             this.isEnabled = true;
         }
 
@@ -60,7 +55,7 @@ namespace BRIRIVO
         {
             // Disabled entries are still marked selected, so that MenuUpdate can see them and
             // move the selection on.
-            this.isSelected = selectedSubButtonID == this.ButtonID;
+            this.isSelected = selectedSubButtonID == this.buttonid;
             if (!isSelected || !isEnabled)
             {
                 isInUse = false;
