@@ -6,6 +6,7 @@ using System.Reflection;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Media;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -38,6 +39,10 @@ namespace BRIRIVO.Tests
             Controller.Reset();
             Guide.Reset();
             Guide.SimulateTrialMode = trial;
+            // TankSettings keeps its values in static fields: a new game starts as a new process would.
+            foreach (FieldInfo setting in typeof(TankSettings).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+                setting.SetValue(null, null);
+            MediaPlayer.Stop();
             Trace.Listeners.Add(trace);
             Game = new Main();
             Game.Start();

@@ -85,39 +85,9 @@ namespace Microsoft.Xna.Framework.Input
             get { return Get(Buttons.A); }
         }
 
-        public ButtonState B
-        {
-            get { return Get(Buttons.B); }
-        }
-
-        public ButtonState X
-        {
-            get { return Get(Buttons.X); }
-        }
-
-        public ButtonState Y
-        {
-            get { return Get(Buttons.Y); }
-        }
-
         public ButtonState Start
         {
             get { return Get(Buttons.Start); }
-        }
-
-        public ButtonState Back
-        {
-            get { return Get(Buttons.Back); }
-        }
-
-        public ButtonState LeftShoulder
-        {
-            get { return Get(Buttons.LeftShoulder); }
-        }
-
-        public ButtonState RightShoulder
-        {
-            get { return Get(Buttons.RightShoulder); }
         }
 
         ButtonState Get(Buttons button)
