@@ -5,7 +5,8 @@
 //
 //   The game sends a tank (its gamer invited the friend "Friend1", listed in XNA_FRIENDS, and hosts):
 //     RemoteConsole friend = new RemoteConsole("Friend1");
-//     friend.Join(gameGamertag);                      // false while the game hosts nothing yet
+//     friend.Join(gameGamertag);                      // false while the game hosts nothing yet; join once the
+//                                                     // game has traced "Friend Invite" (its invite recorded)
 //     PacketWriter packet = new PacketWriter();
 //     packet.Write(5); friend.Send(packet);           // acceptedInvite
 //     ... step the game ...; PacketReader tank = friend.Receive();   // null until the game has sent; ReadInt32() == 4
