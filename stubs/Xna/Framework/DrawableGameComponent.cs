@@ -39,10 +39,6 @@ namespace Microsoft.Xna.Framework
         {
         }
 
-        protected virtual void UnloadContent()
-        {
-        }
-
         public virtual void Draw(GameTime gameTime)
         {
         }

@@ -13,9 +13,7 @@ namespace Microsoft.Xna.Framework
 
         public Game Game { get; private set; }
 
-        public bool Enabled { get; set; }
-
-        public int UpdateOrder { get; set; }
+        public bool Enabled { get; }
 
         public virtual void Initialize()
         {
@@ -27,15 +25,7 @@ namespace Microsoft.Xna.Framework
 
         public void Dispose()
         {
-            Dispose(true);
-        }
-
-        protected virtual void Dispose(bool disposing)
-        {
-            if (disposing)
-            {
-                Game.Components.Remove(this);
-            }
+            Game.Components.Remove(this);
         }
     }
 }

@@ -52,11 +52,6 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         public static IAsyncResult BeginShowStorageDeviceSelector(PlayerIndex player, AsyncCallback callback, object state)
         {
-            return BeginShowStorageDeviceSelector(callback, state);
-        }
-
-        public static IAsyncResult BeginShowStorageDeviceSelector(AsyncCallback callback, object state)
-        {
             return GuideAsyncResult.Completed(new StorageDevice(), callback, state);
         }
 

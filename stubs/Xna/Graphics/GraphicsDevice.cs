@@ -83,11 +83,11 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public int BackBufferHeight { get; set; }
 
-        public SurfaceFormat BackBufferFormat { get; set; }
+        public SurfaceFormat BackBufferFormat { get; }
 
-        public MultiSampleType MultiSampleType { get; set; }
+        public MultiSampleType MultiSampleType { get; }
 
-        public int MultiSampleQuality { get; set; }
+        public int MultiSampleQuality { get; }
     }
 
     public struct Viewport

@@ -48,7 +48,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public byte A
         {
             get { return (byte)(packedValue >> 24); }
-            set { packedValue = packedValue & 0x00FFFFFF | (uint)value << 24; }
         }
 
         public byte R

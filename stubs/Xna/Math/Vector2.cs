@@ -37,16 +37,6 @@ namespace Microsoft.Xna.Framework
             return new Vector2(value.X / length, value.Y / length);
         }
 
-        public static Vector2 operator +(Vector2 value1, Vector2 value2)
-        {
-            return new Vector2(value1.X + value2.X, value1.Y + value2.Y);
-        }
-
-        public static Vector2 operator -(Vector2 value1, Vector2 value2)
-        {
-            return new Vector2(value1.X - value2.X, value1.Y - value2.Y);
-        }
-
         public static Vector2 operator -(Vector2 value)
         {
             return new Vector2(-value.X, -value.Y);

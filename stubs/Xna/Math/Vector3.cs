@@ -84,19 +84,9 @@ namespace Microsoft.Xna.Framework
             return new Vector3(value.X * scaleFactor, value.Y * scaleFactor, value.Z * scaleFactor);
         }
 
-        public static bool operator ==(Vector3 value1, Vector3 value2)
-        {
-            return value1.X == value2.X && value1.Y == value2.Y && value1.Z == value2.Z;
-        }
-
-        public static bool operator !=(Vector3 value1, Vector3 value2)
-        {
-            return !(value1 == value2);
-        }
-
         public override bool Equals(object obj)
         {
-            return obj is Vector3 && this == (Vector3)obj;
+            return obj is Vector3 && X == ((Vector3)obj).X && Y == ((Vector3)obj).Y && Z == ((Vector3)obj).Z;
         }
 
         public override int GetHashCode()

@@ -50,11 +50,6 @@ namespace Microsoft.Xna.Framework.Media
             get { return songs.Count; }
         }
 
-        public Song this[int index]
-        {
-            get { return songs[index]; }
-        }
-
         public IEnumerator<Song> GetEnumerator()
         {
             return songs.GetEnumerator();

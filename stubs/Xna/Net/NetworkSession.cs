@@ -126,11 +126,6 @@ namespace Microsoft.Xna.Framework.Net
             }
         }
 
-        internal void Remove(NetworkGamer gamer)
-        {
-            allGamers.Remove(gamer);
-        }
-
         internal static NetworkSession Find(string hostGamertag)
         {
             lock (sessions)

@@ -16,11 +16,6 @@ namespace Microsoft.Xna.Framework.Net
             get { return (int)BaseStream.Length; }
         }
 
-        public int Position
-        {
-            get { return (int)BaseStream.Position; }
-        }
-
         public void Write(Vector2 value)
         {
             Write(value.X);

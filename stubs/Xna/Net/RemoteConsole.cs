@@ -28,11 +28,6 @@ namespace Microsoft.Xna.Framework.Net
             gamer = new NetworkGamer(gamertag);
         }
 
-        public string Gamertag
-        {
-            get { return gamer.Gamertag; }
-        }
-
         // Creates a session hosted by this console's gamer, which BeginFind lists.
         public void Host()
         {
@@ -93,13 +88,6 @@ namespace Microsoft.Xna.Framework.Net
             PacketReader reader = new PacketReader();
             reader.Load(gamer.Take(out sender));
             return reader;
-        }
-
-        // Leaves the session: the game no longer sees this gamer.
-        public void Leave()
-        {
-            session.Remove(gamer);
-            session = null;
         }
     }
 }

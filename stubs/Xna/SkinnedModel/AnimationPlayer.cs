@@ -1,5 +1,5 @@
 // Stand-in for the AnimationPlayer of Microsoft's Skinned Model sample library (namespace SkinnedModel): plays
-// one clip, looping, and gives each bone's local, world and skinning transform.
+// one clip, looping, and gives each bone's local and skinning transform.
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
@@ -62,11 +62,6 @@ namespace SkinnedModel
         public Matrix[] GetBoneTransforms()
         {
             return boneTransforms;
-        }
-
-        public Matrix[] GetWorldTransforms()
-        {
-            return worldTransforms;
         }
 
         public Matrix[] GetSkinTransforms()
