@@ -1,3 +1,4 @@
+using System.Xml.Serialization;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace BRIRIVO
@@ -40,8 +41,9 @@ namespace BRIRIVO
         }
 
         /// <summary>
-        /// The icon, loaded from TextureAssetName by the AwardsComponent.
+        /// The icon, loaded from TextureAssetName by the AwardsComponent; not saved with the progress.
         /// </summary>
+        [XmlIgnore]
         public Texture2D Texture
         {
             get { return _texture; }
@@ -49,8 +51,9 @@ namespace BRIRIVO
         }
 
         /// <summary>
-        /// Set by the AwardsComponent before it announces the unlock.
+        /// Set by the AwardsComponent before it announces the unlock, and from the loaded progress.
         /// </summary>
+        [XmlIgnore]
         public bool isUnlocked
         {
             get { return _isUnlocked; }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Xml.Serialization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
@@ -9,7 +10,7 @@ namespace BRIRIVO
 {
     /// <summary>
     /// Keeps each gamer's progress towards each award, unlocks the awards and announces them, and
-    /// saves the progress as plain lines in the file the game names.
+    /// saves the progress as XML in the file the game names.
     /// </summary>
     public class AwardsComponent : DrawableGameComponent
     {
@@ -87,19 +88,15 @@ namespace BRIRIVO
         }
 
         /// <summary>
-        /// Writes three lines for each gamer and award: the award's name, the gamertag and the
-        /// progress.
+        /// Writes each gamer's progress towards each award as XML: the award (by its name), the
+        /// gamertag and the progress.
         /// </summary>
         public void SaveAwardProgress(string file)
         {
-            using (StreamWriter writer = new StreamWriter(file))
+            using (Stream stream = File.Create(file))
             {
-                foreach (AwardProgress p in progress)
-                {
-                    writer.WriteLine(p.Award.Name);
-                    writer.WriteLine(p.Gamertag);
-                    writer.WriteLine(p.Progress);
-                }
+                XmlSerializer serializer = new XmlSerializer(typeof(List<AwardProgress>));
+                serializer.Serialize(stream, progress);
             }
         }
 
@@ -112,13 +109,17 @@ namespace BRIRIVO
             List<AwardProgress> loaded = new List<AwardProgress>();
             try
             {
-                string[] lines = File.ReadAllLines(file);
-                for (int i = 0; i + 2 < lines.Length; i += 3)
+                using (Stream stream = File.OpenRead(file))
                 {
-                    // Names the game no longer has are dropped.
-                    Award award = Awards.Find(a => a.Name == lines[i]);
-                    if (award != null)
-                        loaded.Add(new AwardProgress { Award = award, Gamertag = lines[i + 1], Progress = int.Parse(lines[i + 2]) });
+                    XmlSerializer serializer = new XmlSerializer(typeof(List<AwardProgress>));
+                    foreach (AwardProgress p in (List<AwardProgress>)serializer.Deserialize(stream))
+                    {
+                        // Each entry points at the game's own award of that name; names the game
+                        // no longer has are dropped.
+                        p.Award = Awards.Find(a => a.Name == p.Award.Name);
+                        if (p.Award != null)
+                            loaded.Add(p);
+                    }
                 }
             }
             catch (Exception e)

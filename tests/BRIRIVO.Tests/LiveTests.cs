@@ -157,11 +157,6 @@ namespace BRIRIVO.Tests
             return pixels;
         }
 
-        static string Awards(TankGame game)
-        {
-            return string.Join("|", File.ReadAllLines(Path.Combine(game.Folder, "fishTankAwards.xml")));
-        }
-
         static string[] Recipients(TankGame game)
         {
             using (Stream file = File.OpenRead(Path.Combine(game.Folder, "settings.xml")))
@@ -193,7 +188,7 @@ namespace BRIRIVO.Tests
                 Send(alice, 6);
                 game.Step(3);
                 Assert.Equal("Alice", Recipients(game)[0]);
-                Assert.Equal("Skulls|Player|1|Shark|Player|1", Awards(game));
+                Assert.Equal("Skulls|Player|1|Shark|Player|1", game.SavedAwards());
             }
         }
 
@@ -215,7 +210,7 @@ namespace BRIRIVO.Tests
 
                 Send(alice, 7);
                 game.Step(3);
-                Assert.Contains("Lionfish|Player|1", Awards(game));
+                Assert.Contains("Lionfish|Player|1", game.SavedAwards());
             }
         }
 
@@ -368,7 +363,7 @@ namespace BRIRIVO.Tests
                 Send(bob, 6);
                 game.Step(3);
                 Assert.Equal(new[] { "Alice", "Bob", null }, Recipients(game));
-                Assert.Equal("Skulls|Player|2|Shark|Player|2", Awards(game));
+                Assert.Equal("Skulls|Player|2|Shark|Player|2", game.SavedAwards());
             }
         }
     }

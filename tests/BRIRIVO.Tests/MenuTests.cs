@@ -60,12 +60,15 @@ namespace BRIRIVO.Tests
             {
                 game.Press("B");
                 Assert.False(game.Get<bool>("showButtons"));
+                game.Step(60);
+                Assert.DoesNotContain(": Exit\n", game.Screen);
                 // Hidden, the menu fires no entry, though A still taps the glass.
                 game.Press("A");
                 Assert.Equal(0, game.Get<Background>("background").SelectedIndex);
                 Assert.True(game.Traced(@"Sound: Sounds\TapGlass"));
                 game.Press("DPadDown");
                 Assert.True(game.Get<bool>("showButtons"));
+                Assert.Contains(": Exit\n", game.Screen);
             }
         }
 

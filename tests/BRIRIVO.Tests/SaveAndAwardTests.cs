@@ -133,7 +133,7 @@ namespace BRIRIVO.Tests
                 game.Press("DPadDown", "A");
                 Assert.Equal(painted, Pixels(Path.Combine(game.Folder, "fish2.fsh")));
                 Assert.True(Main.Awards.Awards[0].isUnlocked);
-                Assert.Contains("Seahorses\nPlayer\n1", File.ReadAllText(Path.Combine(game.Folder, "fishTankAwards.xml")));
+                Assert.Contains("Seahorses|Player|1", game.SavedAwards());
                 Assert.True(bag.isMenuEnabled);
                 Assert.Equal("seahorseX", bag.Fish[bag.SelectedFishIndex].Name);
                 game.Press("B", "DPadDown", "DPadDown", "A");
@@ -173,7 +173,7 @@ namespace BRIRIVO.Tests
                 Assert.True(game.StepUntil(() => fish.Count == 0, 300));
                 Assert.True(Main.Awards.Awards[5].isUnlocked);
                 Assert.Equal(Bubbles.bubbleType.Wall, game.Get<Bubbles>("bubbles").BubbleType);
-                Assert.Contains("Bubble Wall\nPlayer\n1", File.ReadAllText(Path.Combine(game.Folder, "fishTankAwards.xml")));
+                Assert.Contains("Bubble Wall|Player|1", game.SavedAwards());
             }
         }
 
@@ -187,7 +187,7 @@ namespace BRIRIVO.Tests
                 Assert.True(game.Get<bool>("isStarfishEnabled"));
                 game.Step();
                 Assert.True(game.Get<DropDownButton>("fishStarfish").isEnabled);
-                Assert.Contains("Starfish\nPlayer\n24", File.ReadAllText(Path.Combine(game.Folder, "fishTankAwards.xml")));
+                Assert.Contains("Starfish|Player|24", game.SavedAwards());
             }
         }
 
@@ -228,6 +228,7 @@ namespace BRIRIVO.Tests
             }
             using (TankGame game = new TankGame(storage: storage))
             {
+                Assert.True(game.Traced("Awards Loaded"));
                 Assert.Equal(wallpaper, game.Get<Background>("background").SelectedIndex);
                 Assert.Equal(painted, Pixels(game.Get<PaintFish>("paintFishMenu").paintTexture));
                 Assert.True(Main.Awards.Awards[0].isUnlocked);

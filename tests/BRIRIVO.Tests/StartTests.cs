@@ -16,5 +16,19 @@ namespace BRIRIVO.Tests
                 Assert.True(Directory.Exists(game.Folder));
             }
         }
+
+        [Fact]
+        public void AStorageDevicePulledOutDuringPlayIsPromptedForAgain()
+        {
+            using (TankGame game = new TankGame())
+            {
+                Assert.Equal(1, game.TraceCount("LoadTank - Prompt for device:"));
+                Directory.Delete(game.Storage, true);
+                Assert.True(game.StepUntil(() => game.TraceCount("LoadTank - Prompt for device:") == 2));
+                Assert.True(Directory.Exists(game.Folder));
+                game.Press("DPadDown");
+                Assert.Contains(": Exit\n", game.Screen);
+            }
+        }
     }
 }

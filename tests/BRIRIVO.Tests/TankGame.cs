@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Xml.Linq;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -55,7 +57,19 @@ namespace BRIRIVO.Tests
 
         public bool Traced(string text)
         {
-            lock (trace.All) return trace.All.Exists(l => l.Contains(text));
+            return TraceCount(text) > 0;
+        }
+
+        public int TraceCount(string text)
+        {
+            lock (trace.All) return trace.All.FindAll(l => l.Contains(text)).Count;
+        }
+
+        /// <summary>The entries of fishTankAwards.xml as award|gamertag|progress, joined by |.</summary>
+        public string SavedAwards()
+        {
+            return string.Join("|", XDocument.Load(Path.Combine(Folder, "fishTankAwards.xml")).Root.Elements("AwardProgress")
+                .Select(e => e.Element("Award").Element("Name").Value + "|" + e.Element("Gamertag").Value + "|" + e.Element("Progress").Value));
         }
 
         public void Step(int frames = 1)

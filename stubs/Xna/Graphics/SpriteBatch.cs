@@ -96,7 +96,11 @@ namespace Microsoft.Xna.Framework.Graphics
         public void DrawString(SpriteFont spriteFont, string text, Vector2 position, Color color)
         {
             CheckBegun();
-            ScreenText.Add(text, position);
+            // Text drawn fully transparent is not on the screen.
+            if (color.A > 0)
+            {
+                ScreenText.Add(text, position);
+            }
         }
 
         public void DrawString(SpriteFont spriteFont, string text, Vector2 position, Color color, float rotation, Vector2 origin, float scale, SpriteEffects effects, float layerDepth)

@@ -1,5 +1,6 @@
 // Stand-in for XNA 3.1's StorageDevice and StorageContainer (Microsoft.Xna.Framework.Storage): the one device is
-// the folder XNA_STORAGE (default `storage` under the current directory); a container is a subfolder of it.
+// the folder XNA_STORAGE (default `storage` under the current directory), made when the device is chosen and
+// disconnected when the folder is gone; a container is a subfolder of it.
 using System;
 using System.IO;
 
@@ -11,12 +12,13 @@ namespace Microsoft.Xna.Framework.Storage
 
         internal StorageDevice()
         {
-            folder = Path.GetFullPath(Environment.GetEnvironmentVariable("XNA_STORAGE") ?? "storage");
+            folder = Directory.CreateDirectory(Path.GetFullPath(Environment.GetEnvironmentVariable("XNA_STORAGE") ?? "storage")).FullName;
         }
 
+        // The folder disappearing stands for the device being pulled out.
         public bool IsConnected
         {
-            get { return true; }
+            get { return Directory.Exists(folder); }
         }
 
         public StorageContainer OpenContainer(string titleName)
