@@ -88,8 +88,8 @@ namespace BRIRIVO
         }
 
         /// <summary>
-        /// Writes each gamer's progress towards each award as XML: the award (by its name), the
-        /// gamertag and the progress.
+        /// Writes each gamer's progress towards each award as XML: the award's name, icon asset,
+        /// description and progress needed, the gamertag and the progress. Loading goes by the name.
         /// </summary>
         public void SaveAwardProgress(string file)
         {
