@@ -64,21 +64,21 @@ namespace BRIRIVO
             float PositionX = this.position.X;
             float speedCam = 0.2f;
       
-            if (this.GoToPosition.X < this.position.X)
+            if (this.GoToPosition.X > this.position.X)
                 PositionX += speedCam * (float)gameTime.ElapsedGameTime.TotalSeconds;
             else
                 PositionX -= speedCam * (float)gameTime.ElapsedGameTime.TotalSeconds;
 
             float PositionY = this.position.Y;
 
-            if (GoToPosition.Y < position.Y)
+            if (GoToPosition.Y > position.Y)
                 PositionY += speedCam * (float)gameTime.ElapsedGameTime.TotalSeconds;
             else
                 PositionY -= speedCam * (float)gameTime.ElapsedGameTime.TotalSeconds;
 
-            if (GoToPosition.Y - position.Y < 2f && position.Y - GoToPosition.Y > - 2f)
+            if (GoToPosition.Y - position.Y < 2f && position.Y - GoToPosition.Y < 2f)
             {
-                if (GoToPosition.X - position.X < 2f && position.X - GoToPosition.X > - 2f)
+                if (GoToPosition.X - position.X < 2f && position.X - GoToPosition.X < 2f)
                 {
                     Random();
                 }

@@ -75,6 +75,19 @@ namespace BRIRIVO.Tests
                 Assert.False(game.Get<bool>("isStarfishEnabled"));
                 game.Press("A");
                 Assert.True(game.Get<bool>("isStarfishEnabled"));
+
+                // It crawls toward a target far below and left, which is not yet reached; on it, it picks another.
+                Starfish starfish = game.Get<Starfish>("starfish");
+                Vector3 from = TankGame.Field<Vector3>(starfish, "position");
+                Vector3 target = new Vector3(from.X - 100, from.Y - 100, from.Z);
+                starfish.GoToPosition = target;
+                game.Step(60);
+                Vector3 now = TankGame.Field<Vector3>(starfish, "position");
+                Assert.Equal(target, starfish.GoToPosition);
+                Assert.True(now.X < from.X && now.Y < from.Y, "the starfish moved away from its target");
+                starfish.GoToPosition = now;
+                game.Step();
+                Assert.NotEqual(now, starfish.GoToPosition);
             }
         }
 
