@@ -32,7 +32,7 @@ namespace BRIRIVO
         public Background(Game game)
         {
             backgrounds = new Texture2D[10];
-            length = backgrounds.Length;
+            length = backgrounds.Length - 1;
 
             for (int i = 1; i < 11; i++)
             {

@@ -190,11 +190,9 @@ namespace BRIRIVO
 
             // draw the blurred image again with the saturation fade applied
             spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.None);
+            saturate.Parameters["fade"].SetValue(timer);
             saturate.Begin();
             saturate.CurrentTechnique.Passes[0].Begin();
-            // Set after the pass has begun, so the effect may need to commit the change before the
-            // sprite batch flushes.
-            saturate.Parameters["fade"].SetValue(timer);
             spriteBatch.Draw(renderTarget2.GetTexture(), new Rectangle(0, 0, width, height), Color.White);
             spriteBatch.End();
             saturate.CurrentTechnique.Passes[0].End();
@@ -209,9 +207,9 @@ namespace BRIRIVO
             // Redraws the unblurred frame through the Focus shader with alpha blending, so sharp
             // pixels show only where the mask in sampler 1 allows.
             spriteBatch.Draw(screenImage, new Rectangle(0, 0, width, height), Color.White);
+            spriteBatch.End();
             effect.CurrentTechnique.Passes[0].End();
             effect.End();
-            spriteBatch.End();
 
             // Reopens a batch so the caller can keep drawing and later call End as usual.
             spriteBatch.Begin();

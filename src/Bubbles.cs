@@ -106,11 +106,10 @@ namespace BRIRIVO
                     break;
 
                 case bubbleType.Left:
-                    // Pan is set only when the sound restarts from Stopped. A loop that is already
-                    // playing keeps its current pan.
+                    // Pan follows the side every frame, also while the loop is already playing.
+                    sfxInstance.Pan = -1.0f;
                     if (sfxInstance.State == SoundState.Stopped && isBubbleSoundEnabled)
                     {
-                        sfxInstance.Pan = -1.0f;
                         sfxInstance.Play();
                     }
                     isEnabled = true;
@@ -120,18 +119,18 @@ namespace BRIRIVO
                     break;
 
                 case bubbleType.Right:
+                    sfxInstance.Pan = 1.0f;
                     if (sfxInstance.State == SoundState.Stopped && isBubbleSoundEnabled)
                     {
-                        sfxInstance.Pan = 1.0f;
                         sfxInstance.Play();
                     }
                     isEnabled = true;
                     Position = new Vector2(1000, 530);
                     break;
                 case bubbleType.Wall:
+                    sfxInstance.Pan = 0.0f;
                     if (sfxInstance.State == SoundState.Stopped && isBubbleSoundEnabled)
                     {
-                        sfxInstance.Pan = 0.0f;
                         sfxInstance.Play();
                     }
                     // The pool stays off here, and the BubbleWall draws the bubbles instead.

@@ -58,7 +58,7 @@ namespace BRIRIVO
             spriteBatch.Draw(
                 caustics[0],
                 new Rectangle((int)Position.X, (int)Position.Y, 1280, caustics[(int)iAniFrame].Height),
-                new Rectangle(0, 0, caustics[0].Height, caustics[0].Width),
+                new Rectangle(0, 0, caustics[0].Width, caustics[0].Height),
                 Color.White);
             pass.End();
             spriteBatch.End();

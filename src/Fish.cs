@@ -86,6 +86,8 @@ namespace BRIRIVO
             AnimationClip clip = skinningData.AnimationClips["idle"];
             animation.StartClip(clip);
 
+            MaxDistance = 500;
+
             SetupStartPos();
 
             Speed = 200;
@@ -96,8 +98,6 @@ namespace BRIRIVO
             randomSpeed = GameHelper.Random.Next(5, MaxSpeed) / Speed;
 
             AnimSpeed = 3.0f;
-
-            MaxDistance = 500;
         }
 
         public Fish(Game game,Model model, int minHeight, int maxHeight, int Zpos)
@@ -130,6 +130,8 @@ namespace BRIRIVO
             AnimationClip clip = skinningData.AnimationClips["idle"];
             animation.StartClip(clip);
 
+            MaxDistance = 300; 
+
             SetupStartPos();
 
             Speed = 200;
@@ -138,8 +140,6 @@ namespace BRIRIVO
             randomSpeed = GameHelper.Random.Next(5, MaxSpeed) / Speed;
 
             AnimSpeed = 3.0f;
-
-            MaxDistance = 300; 
         }
 
         public void SetupStartPos()

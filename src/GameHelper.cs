@@ -70,9 +70,10 @@ namespace BRIRIVO
         public static BoundingSphere TransformBoundingSphere(BoundingSphere sphere, Matrix transform)
         {
             BoundingSphere transformedSphere;
-            Vector3 scale = new Vector3(sphere.Radius, sphere.Radius, sphere.Radius);
-            scale = Vector3.TransformNormal(scale, transform);
-            transformedSphere.Radius = Math.Max(scale.X, Math.Max(scale.Y, scale.Z));
+            float scaleX = Vector3.TransformNormal(new Vector3(sphere.Radius, 0, 0), transform).Length();
+            float scaleY = Vector3.TransformNormal(new Vector3(0, sphere.Radius, 0), transform).Length();
+            float scaleZ = Vector3.TransformNormal(new Vector3(0, 0, sphere.Radius), transform).Length();
+            transformedSphere.Radius = Math.Max(scaleX, Math.Max(scaleY, scaleZ));
 
             transformedSphere.Center = Vector3.Transform(sphere.Center, transform);
 

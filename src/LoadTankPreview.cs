@@ -245,9 +245,9 @@ namespace BRIRIVO
                                                                  SpriteEffects.FlipVertically,
                                                                  0);
 
+                                spriteBatch.End();
                                 glass.CurrentTechnique.Passes[0].End();
                                 glass.End();
-                                spriteBatch.End();
 
                                 spriteBatch.Begin();
                             }

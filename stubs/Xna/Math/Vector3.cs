@@ -49,6 +49,11 @@ namespace Microsoft.Xna.Framework
             get { return new Vector3(1, 0, 0); }
         }
 
+        public float Length()
+        {
+            return ToNumerics().Length();
+        }
+
         public void Normalize()
         {
             this = Normalize(this);
