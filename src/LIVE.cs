@@ -233,8 +233,8 @@ namespace BRIRIVO
                 //main routine
                 if (networkSession != null)
                 {
-                    // Any failure while updating the session is treated like the session ending,
-                    // and the component is disposed.
+                    // Any failure while updating the session disposes the session; the component
+                    // is disposed as when the session ends.
                     try
                     {
                         networkSession.Update();
@@ -247,10 +247,14 @@ namespace BRIRIVO
                     catch
                     {
                         LeaveSession();
+                        KillSession();
                     }
-                    foreach (LocalNetworkGamer gamer in networkSession.LocalGamers)
+                    if (networkSession != null)
                     {
-                        ReadIncomingPackets(gamer);
+                        foreach (LocalNetworkGamer gamer in networkSession.LocalGamers.ToArray())
+                        {
+                            ReadIncomingPackets(gamer);
+                        }
                     }
                 }
             }//signedInGamer
@@ -269,7 +273,7 @@ namespace BRIRIVO
 
         private void ReadIncomingPackets(LocalNetworkGamer gamer)
         {
-            while (gamer.IsDataAvailable)
+            while (networkSession != null && gamer.IsDataAvailable)
             {
                 NetworkGamer sender;
 

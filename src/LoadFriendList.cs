@@ -325,7 +325,7 @@ namespace BRIRIVO
             }
             else
             {
-              if (SelectedIndex > -1)
+              if (SelectedIndex > -1 && controllingPlayer.Privileges.AllowOnlineSessions)
               {
                 List<Gamer> selectedGamer = new List<Gamer>();
                 selectedGamer.Add(friendGamers[SelectedIndex]);

@@ -2773,7 +2773,7 @@ namespace BRIRIVO
 
                     // Each flag is cleared right after opening its box, so each slot prompt is
                     // shown once per request.
-                    if (GameHelper.saveNetworkTank)
+                    if (GameHelper.saveNetworkTank && !Guide.IsVisible)
                     {
                         Guide.BeginShowMessageBox(
                             GameHelper.ControllingPlayer.Value,
@@ -2787,7 +2787,7 @@ namespace BRIRIVO
                         GameHelper.saveNetworkTank = false;
                     }
 
-                    if (GameHelper.saveNetworkFish)
+                    if (GameHelper.saveNetworkFish && !Guide.IsVisible)
                     {
                         Guide.BeginShowMessageBox(
                             GameHelper.ControllingPlayer.Value,

@@ -307,7 +307,7 @@ namespace BRIRIVO.Tests
         }
 
         [Fact]
-        public void TrialFriendListOpensTheMarketplaceAndSendsNothing()
+        public void FriendListSendsNothingInTrialOrWithoutOnlinePrivileges()
         {
             using (TankGame game = new TankGame("Player", "Alice,Bob"))
             {
@@ -318,6 +318,20 @@ namespace BRIRIVO.Tests
                 game.Press("A", "A");
                 Assert.True(Guide.IsTrialMode);
                 Assert.DoesNotContain("Invite Sent", game.Screen);
+                Assert.False(new RemoteConsole("Alice").Join("Player"));
+                Assert.All(Gamer.SignedInGamers[PlayerIndex.One].GetFriends(), f => Assert.False(f.InviteSentTo));
+            }
+            using (TankGame game = new TankGame("Player", "Alice,Bob", trial: false))
+            {
+                Gamer.SignedInGamers[PlayerIndex.One].Privileges.AllowOnlineSessions = false;
+                game.Press("DPadRight", "DPadRight", "DPadRight", "A");
+                Assert.Contains("Sorry, but you dont have LIVE privileges", game.Screen);
+                Assert.DoesNotContain("Guide:", Printed(() => game.Press("A")));
+                for (int i = 0; i < 20; i++)
+                {
+                    game.Step();
+                    Thread.Sleep(5);
+                }
                 Assert.False(new RemoteConsole("Alice").Join("Player"));
                 Assert.All(Gamer.SignedInGamers[PlayerIndex.One].GetFriends(), f => Assert.False(f.InviteSentTo));
             }
