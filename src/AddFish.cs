@@ -282,9 +282,8 @@ namespace BRIRIVO
                 if (model != null)
                 {
                     Position = new Vector3(-80, -100, 50);
-                    // Unlike Update, this fixes the position and reads the rotation in degrees,
-                    // converting it to radians.
-                    worldMatrix = Matrix.CreateFromYawPitchRoll(MathHelper.ToRadians(rotation.Y), MathHelper.ToRadians(rotation.X), rotation.Z) * Matrix.CreateScale(Fish[selectedFishIndex].Scale) * Matrix.CreateTranslation(Position);
+                    // Unlike Update, this fixes the position; the rotation is in radians as there.
+                    worldMatrix = Matrix.CreateFromYawPitchRoll(rotation.Y, rotation.X, rotation.Z) * Matrix.CreateScale(Fish[selectedFishIndex].Scale) * Matrix.CreateTranslation(Position);
                     TimeSpan ts = new TimeSpan();
                     Int64 uOut=(long)( animSpeed * gameTime.ElapsedGameTime.Ticks);
                     ts = new TimeSpan(uOut);

@@ -2064,11 +2064,12 @@ namespace BRIRIVO
 
                 if (File.Exists(settingsEndpointFilename))
                 {
+                    FileStream settingsStream = null;
                     try
                     {
                         LoadingMessage = "Loading your settings";
 
-                        FileStream settingsStream = File.Open(settingsEndpointFilename, FileMode.OpenOrCreate, FileAccess.Read);
+                        settingsStream = File.Open(settingsEndpointFilename, FileMode.OpenOrCreate, FileAccess.Read);
                         XmlSerializer settingsSerializer = new XmlSerializer(typeof(Settings));
                         Settings settings = (Settings)settingsSerializer.Deserialize(settingsStream);
                         settingsStream.Close();
@@ -2095,6 +2096,8 @@ namespace BRIRIVO
                     }
                     catch (Exception ex)
                     {
+                        if (settingsStream != null)
+                            settingsStream.Close();
                         Trace.WriteLine("Error loading settings xml " + ex);
                     }
                 }
@@ -2216,6 +2219,7 @@ namespace BRIRIVO
                 }
                 catch
                 {
+                    stream.Close();
                 }
             }
         }

@@ -166,11 +166,12 @@ namespace BRIRIVO
                 // write succeeds or fails.
                 StorageContainer container = GameHelper.storageDeviceManager.Device.OpenContainer("myFishTank");
 
+                FileStream fileStream = null;
                 try
                 {
 
                     string filename = System.IO.Path.Combine(container.Path, file);
-                    FileStream fileStream = System.IO.File.Create(filename);
+                    fileStream = System.IO.File.Create(filename);
                     BinaryWriter bw = new BinaryWriter(fileStream);
                     StringBuilder sb = new StringBuilder();
                     for (int y = 0; y < h; y++)
@@ -206,6 +207,8 @@ namespace BRIRIVO
                 }
                 catch (Exception err)
                 {
+                    if (fileStream != null)
+                        fileStream.Close();
                     isSavingLoading = false;
                     Trace.WriteLine("Error Saving : " + err);
                 }
@@ -232,11 +235,12 @@ namespace BRIRIVO
                 StorageContainer container = GameHelper.storageDeviceManager.Device.OpenContainer("myFishTank");
 
 
+                FileStream fileStream = null;
                 try
                 {
 
                     string filename = System.IO.Path.Combine(container.Path, file);
-                    FileStream fileStream = System.IO.File.Create(filename);
+                    fileStream = System.IO.File.Create(filename);
                     BinaryWriter bw = new BinaryWriter(fileStream);
                     StringBuilder sb = new StringBuilder();
                     for (int y = 0; y < h; y++)
@@ -267,6 +271,8 @@ namespace BRIRIVO
                 }
                 catch (Exception err)
                 {
+                    if (fileStream != null)
+                        fileStream.Close();
                     isSavingLoading = false;
                     Trace.WriteLine("Error Saving : " + err);
                 }
@@ -551,7 +557,7 @@ namespace BRIRIVO
             {
 
                 //if the size of the current brush is different, repownew target
-                if (renderTarget.Width != brush[BrushID].Width)
+                if (renderTarget.Width != brush[BrushID].Width || renderTarget.Height != brush[BrushID].Height)
                     renderTarget = new RenderTarget2D(game.GraphicsDevice, brush[BrushID].Width, brush[BrushID].Height, 1, SurfaceFormat.Color);
 
                 // The brush is tinted with the selected colour into an offscreen target cleared to
@@ -755,22 +761,27 @@ namespace BRIRIVO
                 int aw;
                 // Width and height are clipped to the texture's right and bottom edges, e.g. a
                 // 64-pixel brush at X = 500 on a 512-wide texture draws only 12 columns.
-                if (paintTexture.Width - X >= brush[BrushID].Width)
-                    aw = brush[BrushID].Width;
+                if (paintTexture.Width - X >= brush[newBrushID].Width)
+                    aw = brush[newBrushID].Width;
                 else
                     aw = paintTexture.Width - X; //also makes sure only draws to the texture
 
 
                 int ah;
-                if (paintTexture.Height - Y >= brush[BrushID].Height)
-                    ah = brush[BrushID].Height;
+                if (paintTexture.Height - Y >= brush[newBrushID].Height)
+                    ah = brush[newBrushID].Height;
                 else
                     ah = paintTexture.Height - Y; //also makes sure only draws to the texture
 
-                // Only X is clamped at zero, without shrinking aw; a negative Y or an out-of-range
+                // A negative X crops the stamp's left columns; a negative Y or an out-of-range
                 // rectangle makes GetData throw and the silent catch skips the stamp.
+                int cropX = 0;
                 if (X < 0)
+                {
+                    cropX = -X;
+                    aw -= cropX;
                     X = 0;
+                }
 
                 if (aw > 0 && ah > 0)
                 {
@@ -783,22 +794,23 @@ namespace BRIRIVO
                         for (int y = 0; y < ah; y++)
                         {
                             int baseR = t[x + y * aw].R;
-                            // Brush pixels are indexed with the full brush width because the mask
-                            // keeps its own stride while t uses the clipped width aw.
-                            int paintR = pixelBrushData[x + y * brush[BrushID].Width].R;
+                            // Brush pixels are indexed with the full brush width, past the cropped
+                            // columns, because the mask keeps its own stride while t uses the
+                            // clipped width aw.
+                            int paintR = pixelBrushData[cropX + x + y * brush[newBrushID].Width].R;
                             // Each channel is a linear blend by brush alpha: alpha 0 keeps the
                             // texture, alpha 255 replaces it, and e.g. base 200, paint 100 at
                             // alpha 128 gives about 149. The texture's own alpha is left
                             // unchanged.
-                            float alpha = (float)(pixelBrushData[x + y * brush[BrushID].Width].A / 255.0f);
+                            float alpha = (float)(pixelBrushData[cropX + x + y * brush[newBrushID].Width].A / 255.0f);
                             t[x + y * aw].R = (byte)(baseR * (1 - alpha) + paintR * (alpha));
 
                             int baseG = t[x + y * aw].G;
-                            int paintG = pixelBrushData[x + y * brush[BrushID].Width].G;
+                            int paintG = pixelBrushData[cropX + x + y * brush[newBrushID].Width].G;
                             t[x + y * aw].G = (byte)(baseG * (1 - alpha) + paintG * (alpha));
 
                             int baseB = t[x + y * aw].B;
-                            int paintB = pixelBrushData[x + y * brush[BrushID].Width].B;
+                            int paintB = pixelBrushData[cropX + x + y * brush[newBrushID].Width].B;
                             t[x + y * aw].B = (byte)(baseB * (1 - alpha) + paintB * (alpha));
                         }
                     }

@@ -109,12 +109,13 @@ namespace BRIRIVO
             //now use our new storage system...
             StorageContainer container = GameHelper.storageDeviceManager.Device.OpenContainer("myFishTank");
 
-            // Failures are only traced, and the container is disposed in either case.
+            // Failures are traced and close the file, and the container is disposed in either case.
+            FileStream fileStream = null;
             try
             {
                 //now save the thumbnail...
                 string filename = Path.Combine(container.Path, file);
-                FileStream fileStream = System.IO.File.Create(filename);
+                fileStream = System.IO.File.Create(filename);
                 BinaryWriter binWriter = new BinaryWriter(fileStream);
 
                 StringBuilder s = new StringBuilder();
@@ -143,6 +144,8 @@ namespace BRIRIVO
             }
             catch (Exception error)
             {
+                if (fileStream != null)
+                    fileStream.Close();
                 System.Diagnostics.Trace.WriteLine("Error Saving : " + error);
             }
 

@@ -20,6 +20,11 @@ namespace Microsoft.Xna.Framework.Graphics
         {
             get { return Surface.Width; }
         }
+
+        public int Height
+        {
+            get { return Surface.Height; }
+        }
     }
 
     public class RenderTarget2D : RenderTarget
