@@ -1,7 +1,7 @@
 // Stand-in for XNA 3.1's gamers (Microsoft.Xna.Framework.GamerServices), Xbox sign-in and friends: a plain
 // stand-in. The gamer XNA_GAMERTAG (default "Player") is signed in on PlayerIndex.One, on LIVE, with online
-// privileges (which a test may withdraw); XNA_FRIENDS (comma-separated) are that gamer's friends, all online. Both are read when a game first
-// asks for the signed-in gamers. Gamer pictures are blank 64x64 textures.
+// privileges (which a test may withdraw); XNA_FRIENDS (comma-separated) are that gamer's friends, all online.
+// Both are read when a game first asks for the signed-in gamers. Gamer pictures are blank 64x64 textures.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
