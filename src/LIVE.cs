@@ -502,16 +502,21 @@ namespace BRIRIVO
                                 //open container
                                 StorageContainer container = GameHelper.storageDeviceManager.Device.OpenContainer("myFishTank");
 
-                                //award
-                                Main.Awards.AddAwardProgress(Main.Awards.Awards[2], Gamer.SignedInGamers[GameHelper.ControllingPlayer.Value].Gamertag, 1);
-                                Main.Awards.AddAwardProgress(Main.Awards.Awards[3], Gamer.SignedInGamers[GameHelper.ControllingPlayer.Value].Gamertag, 1);
+                                try
+                                {
+                                    //award
+                                    Main.Awards.AddAwardProgress(Main.Awards.Awards[2], Gamer.SignedInGamers[GameHelper.ControllingPlayer.Value].Gamertag, 1);
+                                    Main.Awards.AddAwardProgress(Main.Awards.Awards[3], Gamer.SignedInGamers[GameHelper.ControllingPlayer.Value].Gamertag, 1);
 
-                                //save file
-                                Main.Awards.SaveAwardProgress(Main.Awards.filename);
-
-                                //close container
-                                container.Dispose();
-                                container = null;
+                                    //save file
+                                    Main.Awards.SaveAwardProgress(Main.Awards.filename);
+                                }
+                                finally
+                                {
+                                    //close container
+                                    container.Dispose();
+                                    container = null;
+                                }
                             }
                             else
                             {
@@ -520,16 +525,21 @@ namespace BRIRIVO
                                     //open container
                                     StorageContainer container = GameHelper.storageDeviceManager.Device.OpenContainer("myFishTank");
 
-                                    //award
-                                    Main.Awards.AddAwardProgress(Main.Awards.Awards[2], signedGamer.Gamertag, 1);
-                                    Main.Awards.AddAwardProgress(Main.Awards.Awards[3], signedGamer.Gamertag, 1);
+                                    try
+                                    {
+                                        //award
+                                        Main.Awards.AddAwardProgress(Main.Awards.Awards[2], signedGamer.Gamertag, 1);
+                                        Main.Awards.AddAwardProgress(Main.Awards.Awards[3], signedGamer.Gamertag, 1);
 
-                                    //save file
-                                    Main.Awards.SaveAwardProgress(Main.Awards.filename);
-
-                                    //close container
-                                    container.Dispose();
-                                    container = null;
+                                        //save file
+                                        Main.Awards.SaveAwardProgress(Main.Awards.filename);
+                                    }
+                                    finally
+                                    {
+                                        //close container
+                                        container.Dispose();
+                                        container = null;
+                                    }
                                     break;
                                 }
                             }
@@ -545,15 +555,20 @@ namespace BRIRIVO
                             //open container
                             StorageContainer container = GameHelper.storageDeviceManager.Device.OpenContainer("myFishTank");
 
-                            //award
-                            Main.Awards.UnlockAward(Main.Awards.Awards[1], Gamer.SignedInGamers[GameHelper.ControllingPlayer.Value].Gamertag);
+                            try
+                            {
+                                //award
+                                Main.Awards.UnlockAward(Main.Awards.Awards[1], Gamer.SignedInGamers[GameHelper.ControllingPlayer.Value].Gamertag);
 
-                            //save file
-                            Main.Awards.SaveAwardProgress(Main.Awards.filename);
-
-                            //close container
-                            container.Dispose();
-                            container = null;
+                                //save file
+                                Main.Awards.SaveAwardProgress(Main.Awards.filename);
+                            }
+                            finally
+                            {
+                                //close container
+                                container.Dispose();
+                                container = null;
+                            }
                         }
                         else
                         {
@@ -564,15 +579,20 @@ namespace BRIRIVO
                                 //open container
                                 StorageContainer container = GameHelper.storageDeviceManager.Device.OpenContainer("myFishTank");
 
-                                //award
-                                Main.Awards.UnlockAward(Main.Awards.Awards[1], signedGamer.Gamertag);
+                                try
+                                {
+                                    //award
+                                    Main.Awards.UnlockAward(Main.Awards.Awards[1], signedGamer.Gamertag);
 
-                                //save file
-                                Main.Awards.SaveAwardProgress(Main.Awards.filename);
-
-                                //close container
-                                container.Dispose();
-                                container = null;
+                                    //save file
+                                    Main.Awards.SaveAwardProgress(Main.Awards.filename);
+                                }
+                                finally
+                                {
+                                    //close container
+                                    container.Dispose();
+                                    container = null;
+                                }
                                 break;
                             }
                         }

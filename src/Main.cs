@@ -2668,10 +2668,16 @@ namespace BRIRIVO
                                         if (!Guide.IsVisible)
                                         {
                                             StorageContainer container = GameHelper.storageDeviceManager.Device.OpenContainer("myFishTank");
-                                            Awards.UnlockAward(Awards.Awards[4], Gamer.SignedInGamers[GameHelper.ControllingPlayer.Value].Gamertag);
-                                            Awards.SaveAwardProgress(Awards.filename);
-                                            container.Dispose();
-                                            container = null;
+                                            try
+                                            {
+                                                Awards.UnlockAward(Awards.Awards[4], Gamer.SignedInGamers[GameHelper.ControllingPlayer.Value].Gamertag);
+                                                Awards.SaveAwardProgress(Awards.filename);
+                                            }
+                                            finally
+                                            {
+                                                container.Dispose();
+                                                container = null;
+                                            }
                                         }
                                     }
                                 }

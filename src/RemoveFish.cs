@@ -236,22 +236,32 @@ namespace BRIRIVO
                                             if (Gamer.SignedInGamers[GameHelper.ControllingPlayer.Value] != null)
                                             {
                                                 StorageContainer container = GameHelper.storageDeviceManager.Device.OpenContainer("myFishTank");
-                                                Main.Awards.UnlockAward(Main.Awards.Awards[5], Gamer.SignedInGamers[GameHelper.ControllingPlayer.Value].Gamertag.ToString());
-                                                Main.Awards.SaveAwardProgress(Main.Awards.filename);
-
-                                                container.Dispose();
-                                                container = null;
+                                                try
+                                                {
+                                                    Main.Awards.UnlockAward(Main.Awards.Awards[5], Gamer.SignedInGamers[GameHelper.ControllingPlayer.Value].Gamertag.ToString());
+                                                    Main.Awards.SaveAwardProgress(Main.Awards.filename);
+                                                }
+                                                finally
+                                                {
+                                                    container.Dispose();
+                                                    container = null;
+                                                }
                                             }
                                             else
                                             {
                                                 foreach (SignedInGamer signedInGamer in Gamer.SignedInGamers)
                                                 {
                                                     StorageContainer container = GameHelper.storageDeviceManager.Device.OpenContainer("myFishTank");
-                                                    Main.Awards.UnlockAward(Main.Awards.Awards[5], signedInGamer.Gamertag);
-                                                    Main.Awards.SaveAwardProgress(Main.Awards.filename);
-
-                                                    container.Dispose();
-                                                    container = null;
+                                                    try
+                                                    {
+                                                        Main.Awards.UnlockAward(Main.Awards.Awards[5], signedInGamer.Gamertag);
+                                                        Main.Awards.SaveAwardProgress(Main.Awards.filename);
+                                                    }
+                                                    finally
+                                                    {
+                                                        container.Dispose();
+                                                        container = null;
+                                                    }
                                                     // Stops after the first signed-in gamer so the award
                                                     // is unlocked and saved once.
                                                     break;
