@@ -76,15 +76,7 @@ namespace BRIRIVO.Tests
         // The full version, with the tank above saved in slot 1 (loaded at start) unless empty.
         static TankGame FullGame(bool empty = false)
         {
-            string storage = Path.Combine(Path.GetTempPath(), "tank-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(storage, "myFishTank"));
-            if (!empty)
-            {
-                using (Stream file = File.Create(Path.Combine(storage, "myFishTank", "tank1.tnk")))
-                {
-                    new XmlSerializer(typeof(TankDetails)).Serialize(file, Tank());
-                }
-            }
+            string storage = empty ? TankGame.NewStorage() : TankGame.NewStorage(new KeyValuePair<string, object>("tank1.tnk", Tank()));
             return new TankGame("Player", "Alice,Bob", storage, false);
         }
 
@@ -149,14 +141,6 @@ namespace BRIRIVO.Tests
             return printed.ToString();
         }
 
-        static Color[] Pixels(TankGame game)
-        {
-            Texture2D paint = game.Get<PaintFish>("paintFishMenu").paintTexture;
-            Color[] pixels = new Color[paint.Width * paint.Height];
-            paint.GetData(0, null, pixels, 0, pixels.Length);
-            return pixels;
-        }
-
         static string[] Recipients(TankGame game)
         {
             using (Stream file = File.OpenRead(Path.Combine(game.Folder, "settings.xml")))
@@ -206,7 +190,7 @@ namespace BRIRIVO.Tests
                 Assert.Equal(packet.Length, packet.Position);
                 MemoryStream text = new MemoryStream();
                 new DeflateStream(new MemoryStream(sent), CompressionMode.Decompress).CopyTo(text);
-                Assert.Equal(string.Concat(Pixels(game).Select(p => p.PackedValue.ToString("X8") + " ")), Encoding.UTF8.GetString(text.ToArray()));
+                Assert.Equal(string.Concat(TankGame.Pixels(game.Get<PaintFish>("paintFishMenu").paintTexture).Select(p => p.ToString("X8") + " ")), Encoding.UTF8.GetString(text.ToArray()));
 
                 Send(alice, 7);
                 game.Step(3);
@@ -255,7 +239,7 @@ namespace BRIRIVO.Tests
                 Assert.Contains("Guide message box: Painted Fish Received", Printed(() => game.Step(3)));
                 Assert.Equal(7, Answer(game, bob).ReadInt32());
                 game.Press("A");
-                Assert.Equal(new[] { 0xFF336699 }, Pixels(game).Select(p => p.PackedValue).Distinct());
+                Assert.Equal(new[] { 0xFF336699 }, TankGame.Pixels(game.Get<PaintFish>("paintFishMenu").paintTexture).Distinct());
                 AddFish addFish = game.Get<AddFish>("addFishMenu");
                 Assert.True(addFish.isMenuEnabled);
                 Assert.Equal("Paintfish", addFish.Fish[addFish.SelectedFishIndex].Name);
@@ -265,7 +249,7 @@ namespace BRIRIVO.Tests
         [Fact]
         public void ServerConsoleRecordsJoiningGamertagsAcrossRuns()
         {
-            string storage = Path.Combine(Path.GetTempPath(), "tank-" + Guid.NewGuid().ToString("N"));
+            string storage = TankGame.NewStorage();
             foreach (string tag in new[] { "Carol", "Dave" })
             {
                 using (TankGame game = new TankGame("ExampleSession1Z1", "", storage))

@@ -22,13 +22,6 @@ namespace BRIRIVO.Tests
             }
         }
 
-        static uint[] Pixels(Texture2D texture)
-        {
-            Color[] colors = new Color[texture.Width * texture.Height];
-            texture.GetData(0, null, colors, 0, colors.Length);
-            return colors.Select(c => c.PackedValue).ToArray();
-        }
-
         // The placeholder brushes and picker only paint black on black, so the canvas is coloured directly.
         static uint[] Paint(Texture2D canvas, uint salt)
         {
@@ -38,27 +31,7 @@ namespace BRIRIVO.Tests
                 colors[i].PackedValue = (uint)i * 2654435761u ^ salt;
             }
             canvas.SetData(0, null, colors, 0, colors.Length, SetDataOptions.None);
-            return Pixels(canvas);
-        }
-
-        // A fresh storage root whose save folder holds the given files.
-        static string Storage(params KeyValuePair<string, object>[] files)
-        {
-            string storage = Path.Combine(Path.GetTempPath(), "tank-" + Guid.NewGuid().ToString("N"));
-            string folder = Directory.CreateDirectory(Path.Combine(storage, "myFishTank")).FullName;
-            foreach (KeyValuePair<string, object> file in files)
-            {
-                if (file.Value is string)
-                {
-                    File.WriteAllText(Path.Combine(folder, file.Key), (string)file.Value);
-                    continue;
-                }
-                using (FileStream stream = File.Create(Path.Combine(folder, file.Key)))
-                {
-                    new XmlSerializer(file.Value.GetType()).Serialize(stream, file.Value);
-                }
-            }
-            return storage;
+            return TankGame.Pixels(canvas);
         }
 
         static KeyValuePair<string, object> Settings(int minutes, params string[] recipients)
@@ -105,8 +78,8 @@ namespace BRIRIVO.Tests
                 Assert.True(File.Exists(Path.Combine(game.Folder, "settings.xml")));
                 uint[] thumbnail = Pixels(Path.Combine(game.Folder, "tankThumb5.tmb"));
                 Assert.Equal(128 * 72, thumbnail.Length);
-                Assert.Equal(Pixels(game.Get<ScreenShot>("screenShot").ScreenImage), thumbnail);
-                Assert.Equal(thumbnail, Pixels(grid.tankPreview[4].thumbnail));
+                Assert.Equal(TankGame.Pixels(game.Get<ScreenShot>("screenShot").ScreenImage), thumbnail);
+                Assert.Equal(thumbnail, TankGame.Pixels(grid.tankPreview[4].thumbnail));
                 Assert.Equal(5, game.Screen.Split("no tank").Length - 1);
                 int wallpaper = game.Get<Background>("background").SelectedIndex;
                 game.Press("B", "DPadUp", "DPadUp", "DPadUp", "DPadUp", "DPadUp", "A");
@@ -139,7 +112,7 @@ namespace BRIRIVO.Tests
                 game.Press("B", "DPadDown", "DPadDown", "A");
                 Paint(paint.paintTexture, 12345);
                 game.Press("X", "DPadDown", "A");
-                Assert.Equal(painted, Pixels(paint.paintTexture));
+                Assert.Equal(painted, TankGame.Pixels(paint.paintTexture));
             }
         }
 
@@ -163,7 +136,7 @@ namespace BRIRIVO.Tests
         public void TenClownfishNettedAtOnceEarnTheBubbleWall()
         {
             string[] clowns = Enumerable.Repeat("Clownfish", 10).ToArray();
-            using (TankGame game = new TankGame(storage: Storage(Tank(clowns))))
+            using (TankGame game = new TankGame(storage: TankGame.NewStorage(Tank(clowns))))
             {
                 List<Fish> fish = game.Get<List<Fish>>("fish");
                 Assert.Equal(10, fish.Count);
@@ -180,7 +153,7 @@ namespace BRIRIVO.Tests
         [Fact]
         public void TwentyFourHoursOfPlayEarnTheStarfish()
         {
-            using (TankGame game = new TankGame(storage: Storage(Settings(1439))))
+            using (TankGame game = new TankGame(storage: TankGame.NewStorage(Settings(1439))))
             {
                 Assert.False(game.Get<DropDownButton>("fishStarfish").isEnabled);
                 Assert.True(game.StepUntil(() => Main.Awards.Awards[4].isUnlocked, 3800));
@@ -194,7 +167,7 @@ namespace BRIRIVO.Tests
         [Fact]
         public void SettingsAreSavedOnExit()
         {
-            using (TankGame game = new TankGame(storage: Storage(Settings(100, "Friend1", "Friend2", null))))
+            using (TankGame game = new TankGame(storage: TankGame.NewStorage(Settings(100, "Friend1", "Friend2", null))))
             {
                 Assert.False(TankSettings.DisplayTime);
                 game.Press("DPadLeft", "DPadLeft", "A", "DPadRight", "A", "A");
@@ -213,7 +186,7 @@ namespace BRIRIVO.Tests
         [Fact]
         public void ASecondRunLoadsTheSavedTankPaintedFishAndAwards()
         {
-            string storage = Storage();
+            string storage = TankGame.NewStorage();
             uint[] painted;
             int wallpaper;
             using (TankGame game = new TankGame(storage: storage))
@@ -230,7 +203,7 @@ namespace BRIRIVO.Tests
             {
                 Assert.True(game.Traced("Awards Loaded"));
                 Assert.Equal(wallpaper, game.Get<Background>("background").SelectedIndex);
-                Assert.Equal(painted, Pixels(game.Get<PaintFish>("paintFishMenu").paintTexture));
+                Assert.Equal(painted, TankGame.Pixels(game.Get<PaintFish>("paintFishMenu").paintTexture));
                 Assert.True(Main.Awards.Awards[0].isUnlocked);
                 Assert.Contains(game.Get<AddFish>("addFishMenu").Fish, f => f.Name == "seahorseX");
             }
@@ -239,7 +212,7 @@ namespace BRIRIVO.Tests
         [Fact]
         public void AwardsUnlockOnceWhenTheirProgressIsReachedAndKeepItAcrossRuns()
         {
-            string storage = Storage();
+            string storage = TankGame.NewStorage();
             List<string> raised = new List<string>();
             // LIVE's receivedTank: each new friend who got a tank adds 1 to Skulls (needs 2) and Shark (needs 3).
             Action ack = () =>
@@ -278,7 +251,7 @@ namespace BRIRIVO.Tests
         public void TheClownfishStreakNeedsTenWithNoOtherFishBetween()
         {
             string[] fish = Enumerable.Repeat("Clownfish", 10).Concat(new[] { "YellowTangX" }).ToArray();
-            using (TankGame game = new TankGame(storage: Storage(Tank(fish))))
+            using (TankGame game = new TankGame(storage: TankGame.NewStorage(Tank(fish))))
             {
                 Net(game, 9, "Clownfish");
                 Assert.False(Main.Awards.Awards[5].isUnlocked);
@@ -292,7 +265,7 @@ namespace BRIRIVO.Tests
         [Fact]
         public void CorruptSaveFilesDoNotStopTheStart()
         {
-            string storage = Storage(new[] { "fishTankAwards.xml", "settings.xml", "tank1.tnk", "fish1.fsh", "tankThumb1.tmb" }
+            string storage = TankGame.NewStorage(new[] { "fishTankAwards.xml", "settings.xml", "tank1.tnk", "fish1.fsh", "tankThumb1.tmb" }
                 .Select(name => new KeyValuePair<string, object>(name, "Seahorses\nPlayer\n\u0001<garbage")).ToArray());
             using (TankGame game = new TankGame(storage: storage))
             {

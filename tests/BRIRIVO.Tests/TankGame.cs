@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
+using System.Xml.Serialization;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -34,7 +35,7 @@ namespace BRIRIVO.Tests
 
         public TankGame(string gamertag = "Player", string friends = "", string storage = null, bool trial = true)
         {
-            Storage = storage ?? Path.Combine(Path.GetTempPath(), "tank-" + Guid.NewGuid().ToString("N"));
+            Storage = storage ?? NewStorage();
             Environment.SetEnvironmentVariable("XNA_STORAGE", Storage);
             Environment.SetEnvironmentVariable("XNA_GAMERTAG", gamertag);
             Environment.SetEnvironmentVariable("XNA_FRIENDS", friends);
@@ -49,6 +50,34 @@ namespace BRIRIVO.Tests
             Game = new Main();
             Game.Start();
             Assert.True(StepUntil(() => !Get<bool>("loading") && Screen.Contains("Exit"), 3000), "the tank never loaded");
+        }
+
+        /// <summary>A fresh storage root whose save folder holds the given files: text as it is, others as XML.</summary>
+        public static string NewStorage(params KeyValuePair<string, object>[] files)
+        {
+            string storage = Path.Combine(Path.GetTempPath(), "tank-" + Guid.NewGuid().ToString("N"));
+            string folder = Directory.CreateDirectory(Path.Combine(storage, "myFishTank")).FullName;
+            foreach (KeyValuePair<string, object> file in files)
+            {
+                if (file.Value is string)
+                {
+                    File.WriteAllText(Path.Combine(folder, file.Key), (string)file.Value);
+                    continue;
+                }
+                using (FileStream stream = File.Create(Path.Combine(folder, file.Key)))
+                {
+                    new XmlSerializer(file.Value.GetType()).Serialize(stream, file.Value);
+                }
+            }
+            return storage;
+        }
+
+        /// <summary>Every pixel of the texture, packed.</summary>
+        public static uint[] Pixels(Texture2D texture)
+        {
+            Color[] colors = new Color[texture.Width * texture.Height];
+            texture.GetData(0, null, colors, 0, colors.Length);
+            return colors.Select(c => c.PackedValue).ToArray();
         }
 
         public string Folder { get { return Path.Combine(Storage, "myFishTank"); } }
