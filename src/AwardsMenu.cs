@@ -29,9 +29,9 @@ namespace BRIRIVO
             if (isEnabled)
             {
                 spriteBatch.Draw(background, new Rectangle(200, 200, 900, 400), Color.White);
-                int space = 0;
-                int y = 230;
-                int IY = 110;
+                int row = 0;
+                int columnX = 230;
+                int rowSpacing = 110;
 
                 foreach (Award award in Main.Awards.Awards)
                 {
@@ -41,15 +41,15 @@ namespace BRIRIVO
                     {
                         clr = Color.Gray;
                     }
-                    if (space > 2)
+                    if (row > 2)
                     {
-                        y = 640;
-                        space = 0;
+                        columnX = 640;
+                        row = 0;
                     }
-                    spriteBatch.Draw(award.Texture, new Rectangle(y, 230 + IY * space, award.Texture.Width, award.Texture.Height), clr);
-                    spriteBatch.DrawString(font, award.Name, new Vector2(y + 130, 230 + IY * space), clr);
-                    spriteBatch.DrawString(font, award.Description, new Vector2(y + 130, 265 + IY * space), clr, 0f, Vector2.Zero, 0.5f, SpriteEffects.None,1f);
-                    space++;
+                    spriteBatch.Draw(award.Texture, new Rectangle(columnX, 230 + rowSpacing * row, award.Texture.Width, award.Texture.Height), clr);
+                    spriteBatch.DrawString(font, award.Name, new Vector2(columnX + 130, 230 + rowSpacing * row), clr);
+                    spriteBatch.DrawString(font, award.Description, new Vector2(columnX + 130, 265 + rowSpacing * row), clr, 0f, Vector2.Zero, 0.5f, SpriteEffects.None,1f);
+                    row++;
                 }
             }
         }

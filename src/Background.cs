@@ -11,7 +11,7 @@ namespace BRIRIVO
     {
         Texture2D[] backgrounds;
         int selectedIndex;
-        int length = 0;
+        int unlockedCount = 0;
 
         public int SelectedIndex
         {
@@ -20,19 +20,19 @@ namespace BRIRIVO
             {
                 // Wraps like Rocks: past the end goes to 0, negative goes to the last unlocked
                 // one.
-                if (value < length || value < backgrounds.Length && Main.Awards.Awards[3].isUnlocked)
+                if (value < unlockedCount || value < backgrounds.Length && Main.Awards.Awards[3].isUnlocked)
                     selectedIndex = value;
                 else
                     selectedIndex = 0;
                 if (value < 0)
-                    selectedIndex = length - 1;
+                    selectedIndex = unlockedCount - 1;
             }
         }
 
         public Background(Game game)
         {
             backgrounds = new Texture2D[10];
-            length = backgrounds.Length - 1;
+            unlockedCount = backgrounds.Length - 1;
 
             for (int i = 1; i < 11; i++)
             {
@@ -46,9 +46,9 @@ namespace BRIRIVO
         {
             // The tenth backdrop needs award 3; it stays shown if it was already selected.
             if (Main.Awards.Awards[3].isUnlocked)
-                length = backgrounds.Length;
+                unlockedCount = backgrounds.Length;
             else
-                length = backgrounds.Length - 1;
+                unlockedCount = backgrounds.Length - 1;
             // Always stretched to a 1280x720 screen.
             spriteBatch.Draw(backgrounds[selectedIndex], new Rectangle(0,0,1280,720), Color.White);
         }

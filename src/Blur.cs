@@ -24,9 +24,9 @@ namespace BRIRIVO
 
         Game game;
 
-        bool ck;
+        bool enabled;
 
-        public bool isEnabled { get { return ck; } set { ck = value; } }
+        public bool isEnabled { get { return enabled; } set { enabled = value; } }
 
         public Blur(Game game)
         {

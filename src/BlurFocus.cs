@@ -25,7 +25,7 @@ namespace BRIRIVO
         /// Fade level passed to the saturation shader: 1 is the resting value, and fading towards
         /// black drives it down to 0.
         /// </summary>
-        private float timer = 1f;
+        private float fadeLevel = 1f;
         private Game game;
         private bool fadingToBlack;
         private bool enabled;
@@ -60,21 +60,21 @@ namespace BRIRIVO
                 if (isFadingToBlack)
                 {
                     // At 0.35 per second, a full fade from 1 to 0 takes about 2.9 seconds. The
-                    // timer then stays at 0 until the direction is reversed.
-                    timer -= 0.35f * (float)gameTime.ElapsedGameTime.TotalSeconds;
-                    if (timer < 0f)
+                    // fadeLevel then stays at 0 until the direction is reversed.
+                    fadeLevel -= 0.35f * (float)gameTime.ElapsedGameTime.TotalSeconds;
+                    if (fadeLevel < 0f)
                     {
-                        timer = 0f;
+                        fadeLevel = 0f;
                     }
                 }
                 else
                 {
                     // At 0.5 per second, fading back from 0 takes 2 seconds. Reaching 1 switches
                     // the effect off by itself, so callers only need to flip isFadingToBlack.
-                    timer += 0.5f * (float)gameTime.ElapsedGameTime.TotalSeconds;
-                    if (timer > 1f)
+                    fadeLevel += 0.5f * (float)gameTime.ElapsedGameTime.TotalSeconds;
+                    if (fadeLevel > 1f)
                     {
-                        timer = 1f;
+                        fadeLevel = 1f;
                         isEnabled = false;
                     }
                 }
@@ -150,7 +150,7 @@ namespace BRIRIVO
             spriteBatch.End();
             blurEffect.CurrentTechnique.Passes[0].End();
             blurEffect.End();
-            game.GraphicsDevice.SetRenderTarget(0, (RenderTarget2D)null);
+            game.GraphicsDevice.SetRenderTarget(0, null);
 
             // Now apply the vertical blur effect to the result as it goes.
             game.GraphicsDevice.SetRenderTarget(0, renderTarget2);
@@ -165,7 +165,7 @@ namespace BRIRIVO
             spriteBatch.End();
             blurEffect.CurrentTechnique.Passes[0].End();
             blurEffect.End();
-            game.GraphicsDevice.SetRenderTarget(0, (RenderTarget2D)null);
+            game.GraphicsDevice.SetRenderTarget(0, null);
 
             // render clear focus point image into renderTarget3
             game.GraphicsDevice.SetRenderTarget(0, renderTarget3);
@@ -177,7 +177,7 @@ namespace BRIRIVO
             spriteBatch.Draw(focusPoint, new Rectangle((int)cursorPosition.X, (int)cursorPosition.Y, focusPoint.Width, focusPoint.Height), Color.White);
             spriteBatch.End();
 
-            game.GraphicsDevice.SetRenderTarget(0, (RenderTarget2D)null);
+            game.GraphicsDevice.SetRenderTarget(0, null);
 
             // draw the blurred image
             game.GraphicsDevice.Textures[1] = renderTarget3.GetTexture();
@@ -190,7 +190,7 @@ namespace BRIRIVO
 
             // draw the blurred image again with the saturation fade applied
             spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.None);
-            saturate.Parameters["fade"].SetValue(timer);
+            saturate.Parameters["fade"].SetValue(fadeLevel);
             saturate.Begin();
             saturate.CurrentTechnique.Passes[0].Begin();
             spriteBatch.Draw(renderTarget2.GetTexture(), new Rectangle(0, 0, width, height), Color.White);

@@ -35,7 +35,7 @@ namespace BRIRIVO
 
             Vector3[] corners = box.GetCorners();
 
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < verts.Length; i++)
             {
                 verts[i].Position = corners[i];
                 verts[i].Color = color;
@@ -52,7 +52,7 @@ namespace BRIRIVO
             {
                 pass.Begin();
                 graphicsDevice.DrawUserIndexedPrimitives(
-                        PrimitiveType.LineList, verts, 0, 8, indices, 0, indices.Length / 2
+                        PrimitiveType.LineList, verts, 0, verts.Length, indices, 0, indices.Length / 2
                 );
                 pass.End();
             }

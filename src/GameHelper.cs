@@ -54,7 +54,7 @@ namespace BRIRIVO
         {
             foreach (ModelMesh mesh in model.Meshes)
             {
-                Matrix inverseTransform = absoluteBoneTransforms[mesh.ParentBone.Index] * worldTransform;
+                Matrix meshTransform = absoluteBoneTransforms[mesh.ParentBone.Index] * worldTransform;
                 BoundingSphere sphere = new BoundingSphere(Position, 30f);
                 if (sphere.Intersects(ray) != null)
                     return true;

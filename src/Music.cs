@@ -30,8 +30,7 @@ namespace BRIRIVO
             if ((MediaPlayer.State == MediaState.Stopped) && (previousMediaState == MediaState.Playing))
             {
                 //call the next song
-                Song songlist = this[nextSong];
-                MediaPlayer.Play(songlist);
+                MediaPlayer.Play(this[nextSong]);
                 //create a new index number for the next song
                 nextSong++;
 

@@ -14,7 +14,7 @@ namespace BRIRIVO
     class RockCaustics
     {
         private Texture2D caustics;
-        private Texture2D gradiant;
+        private Texture2D gradient;
         private Effect effect;
         private Vector2 _Position;
 
@@ -31,10 +31,10 @@ namespace BRIRIVO
         {
             effect = game.Content.Load<Effect>(@"Effects\Caustics");
             caustics = game.Content.Load<Texture2D>(@"Effects\light");
-            gradiant = game.Content.Load<Texture2D>(@"Effects\CausticsGradiant");
+            gradient = game.Content.Load<Texture2D>(@"Effects\CausticsGradiant");
             // The gradient is bound to texture slot 1 only here, so any later write to that slot
             // replaces it for every following Draw.
-            game.GraphicsDevice.Textures[1] = gradiant;
+            game.GraphicsDevice.Textures[1] = gradient;
         }
 
         public void Update(GameTime gameTime)

@@ -11,10 +11,10 @@ namespace BRIRIVO
     class Rocks
     {
         int selectedIndex;
-        int length = 0;
+        int unlockedCount = 0;
         Texture2D[] rocksTextures;
         Texture2D[] rocksMaskTextures;
-        bool hasrChanged;
+        bool changed;
 
         public Texture2D[] rocks
         {
@@ -28,8 +28,8 @@ namespace BRIRIVO
         }
         public bool hasChanged
         {
-            get { return hasrChanged; }
-            set { hasrChanged = value; }
+            get { return changed; }
+            set { changed = value; }
         }
         public int SelectedIndex
         {
@@ -38,25 +38,25 @@ namespace BRIRIVO
             {
                 // Values at or past the unlocked count wrap to 0 and negatives wrap to the last
                 // unlocked set, so stepping with ++ or -- cycles.
-                if (value < length || value < rocks.Length && Main.Awards.Awards[2].isUnlocked)
+                if (value < unlockedCount || value < rocks.Length && Main.Awards.Awards[2].isUnlocked)
                     selectedIndex = value;
                 else
                     selectedIndex = 0;
                 if (value < 0)
-                    selectedIndex = length-1;
+                    selectedIndex = unlockedCount-1;
                 // Set on every assignment, even to the same index; consumers are expected to clear
                 // it.
-                hasrChanged = true;
+                changed = true;
             }
         }
         public Rocks(Game game)
         {
             hasChanged = false;
             rocks = new Texture2D[16];
-            rocksMask = new Texture2D[16];
+            rocksMask = new Texture2D[rocks.Length];
             // All 16 sets count as selectable until the first Draw narrows this, so the random
             // pick below can land on a locked set.
-            length = rocks.Length;
+            unlockedCount = rocks.Length;
             for (int i = 0; i < rocks.Length; i++)
             {
                 rocks[i] = game.Content.Load<Texture2D>("Tank\\Rocks\\rocks" + i);
@@ -70,9 +70,9 @@ namespace BRIRIVO
             // The last two sets need award 2. Locking only limits the next selection; a set
             // already chosen stays shown.
             if (Main.Awards.Awards[2].isUnlocked)
-                length = rocks.Length;
+                unlockedCount = rocks.Length;
             else
-                length = rocks.Length - 2;
+                unlockedCount = rocks.Length - 2;
             spriteBatch.Draw(rocks[selectedIndex], new Rectangle(0, 0, rocks[SelectedIndex].Width, rocks[SelectedIndex].Height), Color.White);
         }
     }
