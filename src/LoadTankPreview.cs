@@ -41,10 +41,10 @@ namespace BRIRIVO
         /// Starts true so the first Initialize call scans storage. Initialize sets it false, so
         /// later calls do nothing until it is set true again.
         /// </summary>
-        public bool initialezed = true;
+        public bool needsInitialize = true;
 
-        bool[] Thumbs;
-        bool[] Tank;
+        bool[] hasThumbnail;
+        bool[] hasTank;
 
         public LoadTankPreview(Game game)
         {
@@ -133,50 +133,50 @@ namespace BRIRIVO
         /// </summary>
         public void Initialize(Game game, ScreenShot screenShot)
         {
-            if (initialezed)
+            if (needsInitialize)
             {
-                Thumbs = new bool[6];
-                Tank = new bool[6];
+                hasThumbnail = new bool[6];
+                hasTank = new bool[6];
                 // The container is opened once for all six slots and disposed after the loop.
                 StorageContainer container = GameHelper.storageDeviceManager.Device.OpenContainer("myFishTank");
                 string filename;
                 // Init. tankPreview array
-                for (int x = 0; x < 6; x++)
+                for (int x = 0; x < tankPreview.Length; x++)
                 {
                     filename = Path.Combine(container.Path, "tank" + (x + 1) + ".tnk");
                     if (File.Exists(filename))
-                        Tank[x] = true;
+                        hasTank[x] = true;
                     else
                     {
-                        Tank[x] = false;
+                        hasTank[x] = false;
                         // No saved tank, look for the default one in the content folder..
                         filename = game.Content.RootDirectory + "\\Save\\tank" + (x + 1) + ".tnk";
                         if (File.Exists(filename))
-                            Tank[x] = true;
+                            hasTank[x] = true;
                     }
                     // thumbnails...
                     filename = Path.Combine(container.Path, "tankThumb"+ (x+1) +".tmb");
                     if (File.Exists(filename))
                     {
-                        Thumbs[x] = true;
-                        if (initialezed)
+                        hasThumbnail[x] = true;
+                        if (needsInitialize)
                         {
                             tankPreview[x].thumbnail = screenShot.Load(game, filename, container);
                         }
                     }
                     else
                     {
-                        Thumbs[x] = false;
+                        hasThumbnail[x] = false;
                         if (thumb[x] != null)
                         {
                             tankPreview[x].thumbnail = thumb[x];
-                            Thumbs[x] = true;
+                            hasThumbnail[x] = true;
                         }
 
                     }
                 }
                 container.Dispose();
-                initialezed = false;
+                needsInitialize = false;
             }
         }
         string header;
@@ -204,7 +204,7 @@ namespace BRIRIVO
                 else
                     selectBoxPosition = new Vector2(selectBoxPosition.X + 276 * iIndex, selectBoxPosition.Y);
 
-                spriteBatch.Draw(backgroundRed, new Rectangle((int)selectBoxPosition.X, (int)selectBoxPosition.Y, (int)256 + 10, (int)144 + 10), Color.White);
+                spriteBatch.Draw(backgroundRed, new Rectangle((int)selectBoxPosition.X, (int)selectBoxPosition.Y, 256 + 10, 144 + 10), Color.White);
 
                 spriteBatch.DrawString(font, Header, new Vector2(420 + 100, 100 + 20), Color.White);
 
@@ -218,9 +218,9 @@ namespace BRIRIVO
                         screenPos = new Vector2(240, screenPos.Y + 210);
                     // A missing tank shows "no tank". A tank without a usable thumbnail shows "no
                     // thumbnail".
-                    if (Tank[x])
+                    if (hasTank[x])
                     {
-                        if (Thumbs[x])
+                        if (hasThumbnail[x])
                         {
                             if (tankPreview[x].thumbnail != null)
                             {

@@ -22,7 +22,7 @@ namespace BRIRIVO
 
         //Fonts
         private SpriteFont font;
-        private SpriteFont fontDropShadow;
+        private SpriteFont fontSelected;
         private SpriteFont fontLIVE;
         
         //Menu
@@ -157,7 +157,7 @@ namespace BRIRIVO
         LIVE liveComponent;
 
         Texture2D iconRotate;
-        float iconRotateSpeed;
+        float iconRotation;
 
         Starfish starfish;
         Texture2D arrow;
@@ -165,7 +165,7 @@ namespace BRIRIVO
         bool PurchaseBeforeExiting = false;
         bool isFired = false;
         bool hasShownMarketplace = false;
-        float seconds = 0f;
+        float starfishAwardMilliseconds = 0f;
         bool show = false;
         float lastFrame = 0f;
         bool hasInviteSent = false;
@@ -307,7 +307,7 @@ namespace BRIRIVO
 
         public void MenuLoad()
         {
-            fontDropShadow = Content.Load<SpriteFont>("Menu\\green");
+            fontSelected = Content.Load<SpriteFont>("Menu\\green");
             fontLIVE = Content.Load<SpriteFont>("Menu\\LIVE");
             menuSwoosh = Content.Load<SoundEffect>(@"Sounds\MenuSwoosh");
             controllerButtonB = Content.Load<Texture2D>(@"Menu\Controls\xboxControllerButtonB");
@@ -391,7 +391,7 @@ namespace BRIRIVO
             tankLight = new DropDownButton(this, "center", 4);
             tankLight.Name = "UV Light";
             tankLight.Position = new Vector2(tank.Position.X, tank.Position.Y + 180);
-            tankLight.OnClick += new DropDownButton.FiredEvent(Tank_TurnLightOnClick);
+            tankLight.OnClick += new DropDownButton.FiredEvent(Tank_ToggleLightClick);
             tank.ButtonList.Add(tankLight);
 
             tankSave = new DropDownButton(this, "center", 5);
@@ -585,7 +585,7 @@ namespace BRIRIVO
             entities = sorted;
         }
 
-        private void AlphaSort2()
+        private void AlphaSortPlants()
         {
             List<Plant> sorted = new List<Plant>();
 
@@ -730,7 +730,7 @@ namespace BRIRIVO
                         loadTankPreview.tankPreview[loadTankPreview.iIndex].thumbnail = screenShot.ScreenImage;
                         DoSaveGame(loadTankPreview.iIndex);
                         screenShot.Save("tankThumb" + (loadTankPreview.iIndex + 1) + ".tmb");
-                        loadTankPreview.initialezed = true;
+                        loadTankPreview.needsInitialize = true;
                         loadTankPreview.Initialize(this, screenShot);
                     }
                 }
@@ -969,17 +969,17 @@ namespace BRIRIVO
             {
                 if (button == Buttons.A)
                 {
-                    // Cycles the bubble type; values above 2 wrap to None, or above 3 once award 5
-                    // has unlocked the extra type.
+                    // Cycles the bubble type; values past Right wrap to None, or past Wall once
+                    // award 5 has unlocked the extra type.
                     bubbles.BubbleType = bubbles.BubbleType + 1;
                     if (!Awards.Awards[5].isUnlocked)
                     {
-                        if ((int)bubbles.BubbleType > 2)
+                        if ((int)bubbles.BubbleType > (int)Bubbles.bubbleType.Right)
                             bubbles.BubbleType = Bubbles.bubbleType.None;
                     }
                     else
                     {
-                        if ((int)bubbles.BubbleType > 3)
+                        if ((int)bubbles.BubbleType > (int)Bubbles.bubbleType.Wall)
                             bubbles.BubbleType = Bubbles.bubbleType.None;
                     }
                 }
@@ -1007,7 +1007,7 @@ namespace BRIRIVO
                     if (button == Buttons.A && !removePlantMenu.Catch)
                     {
                         removePlantMenu.Remove(this, camera, plants);
-                        removeFishMenu.splash[GameHelper.Random.Next(3)].Play();
+                        removeFishMenu.splash[GameHelper.Random.Next(removeFishMenu.splash.Length)].Play();
                     }
                 }
             }
@@ -1074,7 +1074,7 @@ namespace BRIRIVO
                             // stays back to front.
                             AlphaSort();
                             blurComponent.isEnabled = true;
-                            sfxAddPlant[GameHelper.Random.Next(3)].Play();
+                            sfxAddPlant[GameHelper.Random.Next(sfxAddPlant.Length)].Play();
                         }
                     }
 
@@ -1085,7 +1085,7 @@ namespace BRIRIVO
                         if (addPlantMenu.Color == Microsoft.Xna.Framework.Graphics.Color.Green)
                         {
                             addPlantMenu.isScaling = true;
-                            sfxAddPlant[GameHelper.Random.Next(3)].Play();
+                            sfxAddPlant[GameHelper.Random.Next(sfxAddPlant.Length)].Play();
                         }
                     }
                     else
@@ -1123,7 +1123,7 @@ namespace BRIRIVO
                     if (button == Buttons.A && !removeFishMenu.Catch)
                     {
                         removeFishMenu.Remove(this, camera, fish);
-                        removeFishMenu.splash[GameHelper.Random.Next(3)].Play();
+                        removeFishMenu.splash[GameHelper.Random.Next(removeFishMenu.splash.Length)].Play();
                         // After a removal drops the count below 50, adding is allowed again.
                         if (fish.Count() < 50)
                         {
@@ -1222,21 +1222,21 @@ namespace BRIRIVO
             }
         }
 
-        private void Tank_TurnLightOnClick(object sender, Buttons button, PlayerIndex playerIndex)
+        private void Tank_ToggleLightClick(object sender, Buttons button, PlayerIndex playerIndex)
         {
             if (!hasReceivedUpdate)
             {
                 if (button == Buttons.A)
                 {
-                    TurnLightOn();
+                    ToggleLight();
                 }
             }
         }
 
-        private void TurnLightOn()
+        private void ToggleLight()
         {
-            // The toggling overload always flips and plays a sound; the bool overload below is a
-            // no-op when the state already matches.
+            // Always flips and plays a sound, where SetLight below is a no-op when the state
+            // already matches.
             isUltraVioletLightEnabled = !isUltraVioletLightEnabled;
             TankSettings.isUltraVioletLightOn = isUltraVioletLightEnabled;
             // Resetting this restarts the flicker drawn in Draw until the switch sound ends.
@@ -1247,7 +1247,7 @@ namespace BRIRIVO
                 lightSwitchOff.Play();
         }
 
-        private void TurnLightOn(bool on)
+        private void SetLight(bool on)
         {
             if (on != isUltraVioletLightEnabled)
             {
@@ -1849,9 +1849,9 @@ namespace BRIRIVO
                         spriteBatch.Draw(dropdownBackground, new Rectangle((int)button.Position.X + 3, (int)button.Position.Y + 35, button.DropDownWidth, button.DropDownHeight), fadeColor);
                         // The LIVE label uses its own font for both states.
                         if (button.Name == "LIVE")
-                            button.Draw(spriteBatch, fadeColor, fontLIVE, fontDropShadow);
+                            button.Draw(spriteBatch, fadeColor, fontLIVE, fontSelected);
                         else
-                            button.Draw(spriteBatch, fadeColor, font, fontDropShadow);
+                            button.Draw(spriteBatch, fadeColor, font, fontSelected);
                     }
                     else
                     {
@@ -2185,7 +2185,7 @@ namespace BRIRIVO
             }
         }
 
-        private void LoadTank2(int TankID)
+        private void LoadBundledTank(int TankID)
         {
             Trace.WriteLine("LoadTank on Xbox: " + DateTime.Now.TimeOfDay);
 
@@ -2234,15 +2234,14 @@ namespace BRIRIVO
             gravel.SelectedIndex = TankSettings.GravelID;
             isStarfishEnabled = TankSettings.isStarfishEnabled;
             bubbles.BubbleType = (Bubbles.bubbleType)TankSettings.BubbleType;
-            TurnLightOn(TankSettings.isUltraVioletLightOn);
+            SetLight(TankSettings.isUltraVioletLightOn);
 
             plants = new List<Plant>();
             fish = new List<Fish>();
             entities = new List<Entity>();
             if(TankSettings.Plants != null)
             {
-                List<SavedPlant> listOfPlants = TankSettings.Plants;
-                foreach(SavedPlant plant in listOfPlants)
+                foreach(SavedPlant plant in TankSettings.Plants)
                 {
                     PlantInBag pib = new PlantInBag(this, plant.plant, plant.scale);
                     Plant p = new Plant(pib.Model);
@@ -2261,8 +2260,7 @@ namespace BRIRIVO
 
             if (TankSettings.Fish != null)
             {
-                List<SavedFish> listOfFish = TankSettings.Fish;
-                foreach (SavedFish savedFish in listOfFish)
+                foreach (SavedFish savedFish in TankSettings.Fish)
                 {
                     Fish f = new Fish(this, "Fish\\" + savedFish.fish);
                     f.Position = savedFish.position;
@@ -2614,14 +2612,13 @@ namespace BRIRIVO
                     empathy.Update(gameTime);
                     if (!Awards.Awards[4].isUnlocked)
                     {
-                        // Counts milliseconds, not seconds, despite the field name; 60000
-                        // accumulated means one whole minute of play.
-                        seconds += gameTime.ElapsedGameTime.Milliseconds;
-                        if (seconds >= 60000)
+                        // 60000 milliseconds accumulated means one whole minute of play.
+                        starfishAwardMilliseconds += gameTime.ElapsedGameTime.Milliseconds;
+                        if (starfishAwardMilliseconds >= 60000)
                         {
                             // Subtracting instead of zeroing keeps the leftover milliseconds, so
                             // minutes stay accurate when a frame overshoots the boundary.
-                            seconds -= 60000;
+                            starfishAwardMilliseconds -= 60000;
                             if (Gamer.SignedInGamers[GameHelper.ControllingPlayer.Value] != null)
                             {
                                 TimePerProfile t = new TimePerProfile();
@@ -2685,16 +2682,15 @@ namespace BRIRIVO
                         }
                     }
 
-                    // Dropdown entry 2 of the Fish menu is the Starfish toggle, which stays greyed
-                    // out until award 4 is unlocked.
+                    // The Starfish toggle of the Fish menu stays greyed out until award 4 is unlocked.
                     if (Awards.Awards[4].isUnlocked)
-                        buttonFish.ButtonList[2].isEnabled = true;
+                        fishStarfish.isEnabled = true;
                     else
-                        buttonFish.ButtonList[2].isEnabled = false;
+                        fishStarfish.isEnabled = false;
 
 
 
-                    iconRotateSpeed -= 5f * (float)gameTime.ElapsedGameTime.TotalSeconds;
+                    iconRotation -= 5f * (float)gameTime.ElapsedGameTime.TotalSeconds;
 
                     // The screen saver is kept off every active frame so the tank keeps
                     // displaying.
@@ -2846,7 +2842,7 @@ namespace BRIRIVO
                     // A or X anywhere taps the glass. inputState is updated just above, so this
                     // uses this frame's presses.
                     if (inputState.IsNewButtonPress(Buttons.X) || inputState.IsNewButtonPress(Buttons.A))
-                        sfxTapGlass[GameHelper.Random.Next(3)].Play();
+                        sfxTapGlass[GameHelper.Random.Next(sfxTapGlass.Length)].Play();
                 }
             }
 
@@ -3035,7 +3031,7 @@ namespace BRIRIVO
                                 if (GameHelper.Random.Next(100) < 40)
                                     bloomComponent.Draw(gameTime);
                                 // soundInstance is only assigned when the light is turned on, so
-                                // this branch relies on TurnLightOn having run first.
+                                // this branch relies on ToggleLight or SetLight having run first.
                                 if (soundInstance.State != SoundState.Playing)
                                     isUltraSwitchedOn = true;
                             }
@@ -3091,7 +3087,7 @@ namespace BRIRIVO
                             if (liveComponent.networkSession.AllGamers.Count > 1)
                             {
                                 spriteBatch.Draw(iconRotate, new Vector2(120, 80), 
-                                    new Rectangle(0, 0, iconRotate.Width, iconRotate.Height), Microsoft.Xna.Framework.Graphics.Color.White, iconRotateSpeed, 
+                                    new Rectangle(0, 0, iconRotate.Width, iconRotate.Height), Microsoft.Xna.Framework.Graphics.Color.White, iconRotation, 
                                     new Vector2(iconRotate.Width / 2, iconRotate.Height / 2), 1, SpriteEffects.None, 0); 
                             }
                         }
@@ -3120,8 +3116,8 @@ namespace BRIRIVO
         {
             Matrix world = Matrix.Identity;
 
-            Matrix world_view_matrix = world * viewMatrix * projMatrix; ;
-            Vector4 vecFinal = Vector4.Transform(vec, world_view_matrix);
+            Matrix worldViewProjection = world * viewMatrix * projMatrix;
+            Vector4 vecFinal = Vector4.Transform(vec, worldViewProjection);
 
             // Maps clip space to pixels. Example with Width 1280 and Height 720: X/W = 0 gives
             // 640, and Y/W = 1 gives row 0, because Y is flipped so that up in the world is the
@@ -3407,8 +3403,6 @@ namespace BRIRIVO
                 PresentationParameters creationParams = GraphicsDevice.PresentationParameters;
                 int width = creationParams.BackBufferWidth;
                 int height = creationParams.BackBufferHeight;
-
-                SurfaceFormat format = creationParams.BackBufferFormat;
                 // Recreated when the content is lost, because a device reset discards the clown
                 // fish image.
                 if (renderTarget1 == null || renderTarget1.IsContentLost)
@@ -3459,8 +3453,6 @@ namespace BRIRIVO
                 
                 if (!showStart)
                 {
-                    Viewport viewport = GraphicsDevice.Viewport;
-                    Vector2 viewportSize = new Vector2(viewport.Width, viewport.Height);
                     Vector2 stringSize = fontLoading.MeasureString(LoadingMessage);
                     Vector2 textPosition = new Vector2(1150 - stringSize.X, 630);
 
