@@ -19,9 +19,8 @@ namespace BRIRIVO
     {
         #region data
         /// <summary>
-        /// These values are sent as Int32 codes on the wire. The literals written elsewhere depend
-        /// on this order: 0 playerTag, 3 sendFish, 4 sendTank, 5 acceptedInvite, 6 receivedTank, 7
-        /// receivedFish. Reordering or inserting members breaks the protocol with peers.
+        /// These values are sent as Int32 codes on the wire; the playerTag code is written as the
+        /// literal 0. Reordering or inserting members breaks the protocol with peers.
         /// </summary>
         public enum NetworkState : int
         {
@@ -299,21 +298,20 @@ namespace BRIRIVO
                         System.Diagnostics.Trace.WriteLine("Invite Accepted: " + sender.Gamertag);
                         // Only a gamer found in GameHelper.GamerDetails gets a reply. A sender
                         // with no matching entry gets nothing back.
-                        foreach (GamerDetails xmlGamers in GameHelper.GamerDetails)
+                        foreach (GamerDetails gamerDetails in GameHelper.GamerDetails)
                         {
-                            if (xmlGamers.gamerTag == sender.Gamertag)
+                            if (gamerDetails.gamerTag == sender.Gamertag)
                             {
 
-                                if (xmlGamers.hasReceivedInviteForTank)
+                                if (gamerDetails.hasReceivedInviteForTank)
                                 {
                                     System.Diagnostics.Trace.WriteLine("Sending tank to: " + sender.Gamertag);
 
                                     #region tank packetWriter.Write
-                                    // 4 is NetworkState.sendTank. The fields that follow must stay
-                                    // in exactly the order the sendTank case reads them back:
-                                    // three ints, two bools, an int, the plant list and then the
-                                    // fish list.
-                                    packetWriter.Write(4);
+                                    // The fields that follow must stay in exactly the order the
+                                    // sendTank case reads them back: three ints, two bools, an
+                                    // int, the plant list and then the fish list.
+                                    packetWriter.Write((int)NetworkState.sendTank);
                                     packetWriter.Write(GameHelper.tankToSend.FeatureID);
                                     packetWriter.Write(GameHelper.tankToSend.GravelID);
                                     packetWriter.Write(GameHelper.tankToSend.WallpaperID);
@@ -352,14 +350,13 @@ namespace BRIRIVO
                                     #endregion
                                 }
 
-                                if (xmlGamers.hasReceivedInviteForFish)
+                                if (gamerDetails.hasReceivedInviteForFish)
                                 {
                                     System.Diagnostics.Trace.WriteLine("Sending fish to: " + sender.Gamertag);
 
                                     #region fish packetWriter.Write
-                                    // 3 is NetworkState.sendFish. The byte count goes first so the
-                                    // receiver can size ReadBytes.
-                                    packetWriter.Write(3);
+                                    // The byte count goes first so the receiver can size ReadBytes.
+                                    packetWriter.Write((int)NetworkState.sendFish);
                                     packetWriter.Write(GameHelper.paintFish.Count());
                                     packetWriter.Write(GameHelper.paintFish);
                                     gamer.SendData(packetWriter, SendDataOptions.ReliableInOrder, sender);
@@ -395,9 +392,8 @@ namespace BRIRIVO
 
                         
                         System.Diagnostics.Trace.WriteLine("Tell the host you received the fish");
-                        // 7 is NetworkState.receivedFish. It acknowledges the fish so the sender
-                        // can unlock its award.
-                        packetWriter.Write(7);
+                        // This acknowledges the fish so the sender can unlock its award.
+                        packetWriter.Write((int)NetworkState.receivedFish);
                         gamer.SendData(packetWriter, SendDataOptions.ReliableInOrder, sender);
                         // The session is pumped once so the acknowledgement goes out before the
                         // session is disposed just below.
@@ -464,13 +460,13 @@ namespace BRIRIVO
                                       sender.Gamertag + " has sent you a fishtank, do you want to load it now?",
                                       new string[] { "Yes", "No" },
                                       0, MessageBoxIcon.Alert,
-                                      new AsyncCallback(confirmwarning), null);
+                                      new AsyncCallback(confirmReceivedTank), null);
                         }
                         
                         System.Diagnostics.Trace.WriteLine("Tell the host you received the fish");
-                        // 6 is NetworkState.receivedTank. It tells the sender that the tank
-                        // arrived, and the sender grants the tank awards.
-                        packetWriter.Write(6);
+                        // This tells the sender that the tank arrived, and the sender grants the
+                        // tank awards.
+                        packetWriter.Write((int)NetworkState.receivedTank);
                         gamer.SendData(packetWriter, SendDataOptions.ReliableInOrder, sender);
                         networkSession.Update();
 
@@ -660,7 +656,7 @@ namespace BRIRIVO
             if (choice == 1) GameHelper.hasReceivedFish = false;
         }
 
-        private void confirmwarning(IAsyncResult result)
+        private void confirmReceivedTank(IAsyncResult result)
         {
             int? choice = Guide.EndShowMessageBox(result);
             // Button 0 is "Yes" and 1 is "No". A null choice leaves GameHelper.hasReceivedTank
@@ -884,7 +880,7 @@ namespace BRIRIVO
         /// </summary>
         /// <param name="game"></param>
         /// <returns></returns>
-        public LIVE FindSessionComponent(Game game)
+        public LIVE FindLiveComponent(Game game)
         {
             return game.Components.OfType<LIVE>().FirstOrDefault();
         }
@@ -909,11 +905,11 @@ namespace BRIRIVO
         {
             inviteAccepted = false;
 
-            LIVE session = FindSessionComponent(game);
+            LIVE liveComponent = FindLiveComponent(game);
 
             // The flags are reset whether the component is found or not, and again below if a
             // session is already open.
-            if (session != null)
+            if (liveComponent != null)
             {
                 isHostingTankShare = false;
                 isHostingFishShare = false;
@@ -969,9 +965,9 @@ namespace BRIRIVO
                 {
                     if (gamer != null)
                     {
-                        // 5 is NetworkState.acceptedInvite. This makes the host look up this
-                        // gamer's invite flags and send a tank, a fish or both.
-                        packetWriter.Write(5);   
+                        // This makes the host look up this gamer's invite flags and send a tank, a
+                        // fish or both.
+                        packetWriter.Write((int)NetworkState.acceptedInvite);   
                         gamer.SendData(packetWriter, SendDataOptions.Reliable);
                         System.Diagnostics.Trace.WriteLine("Notify HOST that invite has been accepted");
                     }

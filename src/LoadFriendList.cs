@@ -36,7 +36,7 @@ namespace BRIRIVO
     private SoundEffect sfx;
     private GamerProfile[] profiles;
     private SignedInGamer controllingPlayer;
-    private FriendCollection friendColllection;
+    private FriendCollection friendCollection;
     private LIVE liveComponent;
     private FriendGamer[] friendGamers;
     private bool isNotEnabled = true;
@@ -46,7 +46,7 @@ namespace BRIRIVO
     public enum SendType { SendTank, SendFish }
     private SendType sendType;
 
-    private ThreadStart ThreadStarter2;
+    private ThreadStart RestartSessionStarter;
 
     public LoadFriendList(Game game)
     {
@@ -61,7 +61,7 @@ namespace BRIRIVO
       // Runs on its own thread, pinned to hardware thread 4, so tearing down and restarting the
       // LIVE session does not stall the game loop. It reads ControllingPlayer when it runs, not
       // when it is created.
-      ThreadStarter2 = new ThreadStart(delegate
+      RestartSessionStarter = new ThreadStart(delegate
       {
         // jump to core 4
         Thread.CurrentThread.SetProcessorAffinity(new int[] { 4 });
@@ -86,7 +86,7 @@ namespace BRIRIVO
 
       friendsOnline = 0;
 
-      friendColllection = null;
+      friendCollection = null;
 
       this.GamersCards = new List<GamerCardGadget>();
 
@@ -96,20 +96,20 @@ namespace BRIRIVO
         {
           if (!controllingPlayer.IsGuest)
           {
-            friendColllection = controllingPlayer.GetFriends();
+            friendCollection = controllingPlayer.GetFriends();
 
-            profiles = new GamerProfile[friendColllection.Count];
+            profiles = new GamerProfile[friendCollection.Count];
 
             for (int i = 0; i < profiles.Length; i++)
             {
-              if (friendColllection[i].IsOnline) friendsOnline++;
+              if (friendCollection[i].IsOnline) friendsOnline++;
             }
 
             friendGamers = new FriendGamer[friendsOnline];
 
             int j = 0;
 
-            foreach (FriendGamer fg in friendColllection)
+            foreach (FriendGamer fg in friendCollection)
             {
               if (fg.IsOnline)
               {
@@ -166,11 +166,11 @@ namespace BRIRIVO
     {
       int id = (int)result.AsyncState;
 
-      // Initialize replaces profiles and friendColllection when the screen is reopened; a callback
+      // Initialize replaces profiles and friendCollection when the screen is reopened; a callback
       // still pending from an earlier open writes into the new arrays using its old index.
       if (profiles != null)
       {
-        if (friendColllection != null)
+        if (friendCollection != null)
         {
           try
           {
@@ -336,7 +336,7 @@ namespace BRIRIVO
                 // if nowhere sent a share request
                 if (!liveComponent.isHostingTankShare)
                 {
-                  Thread newThread = new Thread(ThreadStarter2) { Name = "Networking Thread" };
+                  Thread newThread = new Thread(RestartSessionStarter) { Name = "Networking Thread" };
                   newThread.Start();
                 }
 
@@ -385,22 +385,22 @@ namespace BRIRIVO
         Color[] colorValues = new Color[width * height];
         paintTexture.GetData<Color>(0, new Rectangle(0, 0, width, height), colorValues, 0, width * height);
 
-        StringBuilder Total = new StringBuilder();
+        StringBuilder pixelText = new StringBuilder();
 
         for (int i = 0; i < height; i++)
         {
           for (int j = 0; j < width; j++)
           {
-            Total.AppendFormat("{0:X8}", colorValues[j + i * width].PackedValue);
+            pixelText.AppendFormat("{0:X8}", colorValues[j + i * width].PackedValue);
             if (((i * width + j) & 63) == 63)
             {
-              Total.Append(' ');
+              pixelText.Append(' ');
             }
-            else Total.Append(' ');
+            else pixelText.Append(' ');
          }
         }
 
-        GameHelper.paintFish = Compress(StringToUTF8ByteArray(Total.ToString()));
+        GameHelper.paintFish = Compress(StringToUTF8ByteArray(pixelText.ToString()));
       }
       catch
       {
@@ -420,13 +420,11 @@ namespace BRIRIVO
       return outStream.ToArray();
     }
 
-    private byte[] StringToUTF8ByteArray(string pXmlString)
+    private byte[] StringToUTF8ByteArray(string text)
     {
       UTF8Encoding encoding = new UTF8Encoding();
 
-      byte[] byteArray = encoding.GetBytes(pXmlString);
-
-      return byteArray;
+      return encoding.GetBytes(text);
     }
 
     /// <summary>
@@ -442,35 +440,35 @@ namespace BRIRIVO
       GameHelper.tankToSend.isStarfishEnabled = TankSettings.isStarfishEnabled;
       GameHelper.tankToSend.BubbleType = (int)bubbles.BubbleType;
 
-      List<SavedPlant> tempPlants = new List<SavedPlant>();
+      List<SavedPlant> savePlants = new List<SavedPlant>();
       foreach (Plant p in plants)
       {
-        SavedPlant temp = new SavedPlant();
-        temp.plant = p.Filename;
-        temp.position = p.Position;
-        temp.scale = p.Scale;
-        temp.position2D = p.Position2D;
+        SavedPlant savePlant = new SavedPlant();
+        savePlant.plant = p.Filename;
+        savePlant.position = p.Position;
+        savePlant.scale = p.Scale;
+        savePlant.position2D = p.Position2D;
 
-        tempPlants.Add(temp);
+        savePlants.Add(savePlant);
       }
-      GameHelper.tankToSend.Plants = tempPlants;
+      GameHelper.tankToSend.Plants = savePlants;
 
-      List<SavedFish> tempFish = new List<SavedFish>();
+      List<SavedFish> saveFish = new List<SavedFish>();
       foreach (Fish f in fish)
       {
-        SavedFish temp2 = new SavedFish();
-        temp2.fish = f.Filename;
-        temp2.position = f.Position;
-        temp2.scale = f.Scale;
+        SavedFish savedFish = new SavedFish();
+        savedFish.fish = f.Filename;
+        savedFish.position = f.Position;
+        savedFish.scale = f.Scale;
 
-        temp2.MaxAngle = f.MaxAngle;
-        temp2.MaxDistance = f.MaxDistance;
-        temp2.MaxSpeed = f.MaxSpeed;
-        temp2.MinAngle = f.MinAngle;
+        savedFish.MaxAngle = f.MaxAngle;
+        savedFish.MaxDistance = f.MaxDistance;
+        savedFish.MaxSpeed = f.MaxSpeed;
+        savedFish.MinAngle = f.MinAngle;
 
-        tempFish.Add(temp2);
+        saveFish.Add(savedFish);
       }
-      GameHelper.tankToSend.Fish = tempFish;
+      GameHelper.tankToSend.Fish = saveFish;
       
       Trace.WriteLine("Update Tank to send");
     }
@@ -507,7 +505,7 @@ namespace BRIRIVO
               }
               else
               {
-                Vector2 temp = new Vector2(positionX,positionY+10);
+                Vector2 cardPosition = new Vector2(positionX,positionY+10);
 
                 // Each row is 80 pixels tall, so the highlight moves down by 80 for each step of
                 // SelectedID.
@@ -530,12 +528,12 @@ namespace BRIRIVO
 
                     foreach (GamerCardGadget gcg in GamersCards)
                     {
-                      gcg.Position = temp;
+                      gcg.Position = cardPosition;
                       gcg.Draw(gameTime, spriteBatch, font, smallFont);
 
                       // Only visible cards take up a row. Hidden ones still receive a position but
                       // draw nothing, so the visible cards stack from the top.
-                      if(gcg.isVisible) temp = new Vector2(temp.X, temp.Y + 80);
+                      if(gcg.isVisible) cardPosition = new Vector2(cardPosition.X, cardPosition.Y + 80);
                     }
                   }
                 }
