@@ -59,7 +59,7 @@ namespace BRIRIVO
         Color[] pixelBrushData;
 
         int BrushID = 0;
-        int newBrushID = 0;
+        int paintBrushID = 0;
 
         Vector2 lastPosition;
         bool lastPositionDraw;
@@ -194,11 +194,9 @@ namespace BRIRIVO
 
 
                     }
-                    byte[] k;
                     // The hex text is UTF-8 encoded and deflated; Load and LoadToTexture reverse
                     // this exact sequence, so the two must change together.
-                    k = Compress(StringToUTF8ByteArray(sb.ToString()));
-                    bw.Write(k);
+                    bw.Write(Compress(StringToUTF8ByteArray(sb.ToString())));
 
                     bw.Close();
                     fileStream.Close();
@@ -260,9 +258,7 @@ namespace BRIRIVO
 
 
                     }
-                    byte[] k;
-                    k = Compress(StringToUTF8ByteArray(sb.ToString()));
-                    bw.Write(k);
+                    bw.Write(Compress(StringToUTF8ByteArray(sb.ToString())));
 
                     bw.Close();
                     fileStream.Close();
@@ -324,9 +320,9 @@ namespace BRIRIVO
             input = new MemoryStream(data);
             stream = new DeflateStream(input, CompressionMode.Decompress);
             byte[] final = new byte[length];
-            // A single Read may return fewer bytes than requested; readBytes is not checked, so
+            // A single Read may return fewer bytes than requested; the count is not checked, so
             // the tail of the array may stay zero.
-            int readBytes = stream.Read(final, 0, length);
+            stream.Read(final, 0, length);
             return final;
         }
 
@@ -356,7 +352,7 @@ namespace BRIRIVO
 
             while (true)
             {
-                int count = stream.Read(saveBytes, 0, 1000);
+                int count = stream.Read(saveBytes, 0, saveBytes.Length);
                 value += count;
                 // A zero-byte read marks the end of the stream; the running total is the full
                 // inflated length.
@@ -364,24 +360,20 @@ namespace BRIRIVO
             }
         }
 
-        // Convert an array of bytes to a string of hex digits
+        // Decodes UTF-8 bytes to a string
         private string UTF8ByteArrayToString(byte[] characters)
         {
 
             UTF8Encoding encoding = new UTF8Encoding();
-            string constructedString = encoding.GetString(characters, 0, characters.Length);
-
-            return (constructedString);
+            return encoding.GetString(characters, 0, characters.Length);
         }
 
         // Same as above, in other direction
-        private Byte[] StringToUTF8ByteArray(string pXmlString)
+        private Byte[] StringToUTF8ByteArray(string text)
         {
 
             UTF8Encoding encoding = new UTF8Encoding();
-            Byte[] byteArray = encoding.GetBytes(pXmlString);
-
-            return byteArray;
+            return encoding.GetBytes(text);
         }
 
         //convert fiile to Byte array
@@ -431,8 +423,8 @@ namespace BRIRIVO
                         // Tokens are split on spaces and tabs with empty entries dropped, so the
                         // separator style written by Save does not matter; each token becomes one
                         // pixel in row-major order.
-                        string[] delimitedByUsingNeedToMakeSureSpriteIsProper = temp.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-                        foreach (string str in delimitedByUsingNeedToMakeSureSpriteIsProper)
+                        string[] tokens = temp.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+                        foreach (string str in tokens)
                         {
                             // A file with more tokens than w * h pixels overruns the array and
                             // throws; the catch then leaves the texture unchanged. Fewer tokens
@@ -482,8 +474,8 @@ namespace BRIRIVO
 
                 temp = UTF8ByteArrayToString(k);
 
-                string[] delimitedByUsingNeedToMakeSureSpriteIsProper = temp.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-                foreach (string str in delimitedByUsingNeedToMakeSureSpriteIsProper)
+                string[] tokens = temp.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+                foreach (string str in tokens)
                 {
                     t[count].PackedValue = uint.Parse(str, System.Globalization.NumberStyles.HexNumber);
                     count++;
@@ -518,8 +510,8 @@ namespace BRIRIVO
 
                 temp = UTF8ByteArrayToString(k);
 
-                string[] delimitedByUsingNeedToMakeSureSpriteIsProper = temp.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-                foreach (string str in delimitedByUsingNeedToMakeSureSpriteIsProper  )
+                string[] tokens = temp.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+                foreach (string str in tokens)
                 {
                     t[count].PackedValue = uint.Parse(str, System.Globalization.NumberStyles.HexNumber);
                     count++;
@@ -606,8 +598,7 @@ namespace BRIRIVO
                 //udpate animation
 
                 long elapsedTicks = (long)(animSpeed * gameTime.ElapsedGameTime.Ticks);
-                TimeSpan s = new TimeSpan((elapsedTicks));
-                animation.Update(s, true, worldMatrix);
+                animation.Update(new TimeSpan(elapsedTicks), true, worldMatrix);
 
 
 
@@ -657,10 +648,10 @@ namespace BRIRIVO
                 //changeBrush
                 //need a time so the brush doesnt load after and crash the game
                 {
-                    // newBrushID keeps the brush used during the frame this change was made, so
+                    // paintBrushID keeps the brush used during the frame this change was made, so
                     // painting and the cursor preview use the brush whose data was already read
                     // back, while BrushID moves on for the next DrawSetup.
-                    newBrushID = BrushID;
+                    paintBrushID = BrushID;
                     if (inputState.IsNewButtonPress(Buttons.LeftShoulder))
                     {
                         // Shoulder buttons cycle through the 16 brushes, wrapping at both ends.
@@ -697,7 +688,7 @@ namespace BRIRIVO
                         {
                             // The stamp is centred on the cursor by subtracting half the brush
                             // size.
-                            Paint((int)cursorPosition.X - brush[newBrushID].Width / 2, (int)cursorPosition.Y - brush[newBrushID].Height / 2);
+                            Paint((int)cursorPosition.X - brush[paintBrushID].Width / 2, (int)cursorPosition.Y - brush[paintBrushID].Height / 2);
 
                             lastPositionDraw = true;
                         }
@@ -705,7 +696,7 @@ namespace BRIRIVO
 
                     if (cursorPosition != lastPosition)
                     {
-                        Paint((int)cursorPosition.X - brush[newBrushID].Width / 2, (int)cursorPosition.Y - brush[newBrushID].Height / 2);
+                        Paint((int)cursorPosition.X - brush[paintBrushID].Width / 2, (int)cursorPosition.Y - brush[paintBrushID].Height / 2);
 
                     }
                 }
@@ -729,7 +720,7 @@ namespace BRIRIVO
                 lastx = X;
                 lasty = Y;
                 selectedColor = GetColorFromColorPicker(X, Y);
-                InitializeBrush(brush[newBrushID]);
+                InitializeBrush(brush[paintBrushID]);
             }
         }
 
@@ -738,9 +729,7 @@ namespace BRIRIVO
             Color[] c = new Color[1];
             colorPicker.GetData<Color>(0, new Rectangle(X - (int)colorPickerPosition.X, Y - (int)colorPickerPosition.Y, 1, 1), c, 0, 1);
             // The colour is rebuilt through Vector4, keeping its alpha.
-            Color t = new Color(c[0].ToVector4());
-
-            return t;
+            return new Color(c[0].ToVector4());
         }
 
 
@@ -761,15 +750,15 @@ namespace BRIRIVO
                 int aw;
                 // Width and height are clipped to the texture's right and bottom edges, e.g. a
                 // 64-pixel brush at X = 500 on a 512-wide texture draws only 12 columns.
-                if (paintTexture.Width - X >= brush[newBrushID].Width)
-                    aw = brush[newBrushID].Width;
+                if (paintTexture.Width - X >= brush[paintBrushID].Width)
+                    aw = brush[paintBrushID].Width;
                 else
                     aw = paintTexture.Width - X; //also makes sure only draws to the texture
 
 
                 int ah;
-                if (paintTexture.Height - Y >= brush[newBrushID].Height)
-                    ah = brush[newBrushID].Height;
+                if (paintTexture.Height - Y >= brush[paintBrushID].Height)
+                    ah = brush[paintBrushID].Height;
                 else
                     ah = paintTexture.Height - Y; //also makes sure only draws to the texture
 
@@ -797,20 +786,20 @@ namespace BRIRIVO
                             // Brush pixels are indexed with the full brush width, past the cropped
                             // columns, because the mask keeps its own stride while t uses the
                             // clipped width aw.
-                            int paintR = pixelBrushData[cropX + x + y * brush[newBrushID].Width].R;
+                            int paintR = pixelBrushData[cropX + x + y * brush[paintBrushID].Width].R;
                             // Each channel is a linear blend by brush alpha: alpha 0 keeps the
                             // texture, alpha 255 replaces it, and e.g. base 200, paint 100 at
                             // alpha 128 gives about 149. The texture's own alpha is left
                             // unchanged.
-                            float alpha = (float)(pixelBrushData[cropX + x + y * brush[newBrushID].Width].A / 255.0f);
+                            float alpha = pixelBrushData[cropX + x + y * brush[paintBrushID].Width].A / 255.0f;
                             t[x + y * aw].R = (byte)(baseR * (1 - alpha) + paintR * (alpha));
 
                             int baseG = t[x + y * aw].G;
-                            int paintG = pixelBrushData[cropX + x + y * brush[newBrushID].Width].G;
+                            int paintG = pixelBrushData[cropX + x + y * brush[paintBrushID].Width].G;
                             t[x + y * aw].G = (byte)(baseG * (1 - alpha) + paintG * (alpha));
 
                             int baseB = t[x + y * aw].B;
-                            int paintB = pixelBrushData[cropX + x + y * brush[newBrushID].Width].B;
+                            int paintB = pixelBrushData[cropX + x + y * brush[paintBrushID].Width].B;
                             t[x + y * aw].B = (byte)(baseB * (1 - alpha) + paintB * (alpha));
                         }
                     }
@@ -845,7 +834,7 @@ namespace BRIRIVO
                     spriteBatch.Draw(paintTexture, new Vector2(230, 30), new Rectangle(0, 0, paintTexture.Width, paintTexture.Height), Color.White, 0, new Vector2(0, 0), 1, SpriteEffects.None, 0);
 
                     //draw brush
-                    spriteBatch.Draw(brush[newBrushID], new Vector2(cursorPosition.X - brush[newBrushID].Width / 2, cursorPosition.Y - brush[newBrushID].Height / 2), new Rectangle(0, 0, brush[newBrushID].Width, brush[newBrushID].Height), selectedColor);
+                    spriteBatch.Draw(brush[paintBrushID], new Vector2(cursorPosition.X - brush[paintBrushID].Width / 2, cursorPosition.Y - brush[paintBrushID].Height / 2), new Rectangle(0, 0, brush[paintBrushID].Width, brush[paintBrushID].Height), selectedColor);
 
                     //draw colorpicker selector
                     spriteBatch.Draw(colorPickerArrow, new Rectangle((int)colorPickerSelectorPosition.X - 6, (int)colorPickerPosition.Y - 11, colorPickerArrow.Width, colorPickerArrow.Height), Color.White);

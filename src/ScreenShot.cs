@@ -135,8 +135,7 @@ namespace BRIRIVO
                     }
                 }
 
-                byte[] cs = Compression.Compress(StringToUTF8ByteArray(s.ToString()));
-                binWriter.Write(cs);
+                binWriter.Write(Compression.Compress(StringToUTF8ByteArray(s.ToString())));
 
                binWriter.Close();
                fileStream.Close();
@@ -175,27 +174,27 @@ namespace BRIRIVO
                     game.GraphicsDevice.Textures[0] = null;
                     texture2D.GetData<Color>(0, new Rectangle(0, 0, resizeImageWidth, resizeImageHeight), buffer, 0, resizeImageWidth * resizeImageHeight);
                     
-                    int vers = 0;
+                    int pixelIndex = 0;
 
-                    byte[] cs = Compression.DeCompress(FileToArray(filename), (128*9*72));
+                    byte[] cs = Compression.DeCompress(FileToArray(filename), resizeImageWidth * 9 * resizeImageHeight);
                     string buf = UTF8ByteArrayToString(cs);
 
                     // Splitting leaves an empty entry after the final space. An empty entry still
-                    // advances vers and leaves that pixel unchanged.
+                    // advances pixelIndex and leaves that pixel unchanged.
                     string[] packcolor = buf.Split(new char[] { ' ', '\t' });
 
                     foreach (string x in packcolor)
                     {
                         if (x != "")
-                            buffer[vers].PackedValue = uint.Parse(x, System.Globalization.NumberStyles.HexNumber);
-                        vers++;
+                            buffer[pixelIndex].PackedValue = uint.Parse(x, System.Globalization.NumberStyles.HexNumber);
+                        pixelIndex++;
                     }
                     texture2D.SetData<Color>(0, new Rectangle(0, 0, resizeImageWidth, resizeImageHeight), buffer, 0, resizeImageWidth * resizeImageHeight, SetDataOptions.None);
                 }
             }
-            catch (Exception thumb)
+            catch (Exception error)
             {
-                System.Diagnostics.Trace.Write("Error loading thumbnail... continue: " + thumb);
+                System.Diagnostics.Trace.Write("Error loading thumbnail... continue: " + error);
             }
             System.Diagnostics.Trace.WriteLine("Loaded Thumbnail : " + System.DateTime.Now.TimeOfDay);
             return texture2D;
@@ -205,16 +204,14 @@ namespace BRIRIVO
         {
             UTF8Encoding encoding = new UTF8Encoding();
 
-            string constructedString = encoding.GetString(characters, 0, characters.Length);
-            return (constructedString);
+            return encoding.GetString(characters, 0, characters.Length);
         }//UTF8ByteArrayToString()
         /*....................................................*/
-        private byte[] StringToUTF8ByteArray(string pXmlString)
+        private byte[] StringToUTF8ByteArray(string text)
         {
             UTF8Encoding encoding = new UTF8Encoding();
 
-            byte[] byteArray = encoding.GetBytes(pXmlString);
-            return byteArray;
+            return encoding.GetBytes(text);
         }//StringToUTF8ByteArray()
         /// <summary>
         /// Reads the whole file in a single call, so the file length must fit in an int.

@@ -63,8 +63,8 @@ namespace BRIRIVO
         }
         public static bool playMusic
         {
-            get { return pM; }
-            set { pM = value; }
+            get { return playMusicOn; }
+            set { playMusicOn = value; }
         }
         public static int FeatureID
         {
@@ -86,14 +86,10 @@ namespace BRIRIVO
             get { return displayTime; }
             set { displayTime = value; }
         }
-        /// <summary>
-        /// The name says starfish, but this reads and writes the same flag as the feature setting,
-        /// isFeatureEnabled.
-        /// </summary>
         public static bool isStarfishEnabled
         {
-            get { return isFeatureEnabled; }
-            set { isFeatureEnabled = value; }
+            get { return starfishEnabled; }
+            set { starfishEnabled = value; }
         }
         public static int BubbleType
         {
@@ -123,12 +119,12 @@ namespace BRIRIVO
 
 
         static bool uv;
-        static bool pM;
+        static bool playMusicOn;
         static int featureType;
         static int gravelType;
         static int wallpaperType;
         static bool displayTime;
-        static bool isFeatureEnabled;
+        static bool starfishEnabled;
         static int bubble;
         static List<TimePerProfile> timeSpentInTank;
         static List<SavedPlant> plants;
