@@ -45,11 +45,11 @@ namespace BRIRIVO
         Vector3 velocity= Vector3.Zero;
         float turningSpeed = 0f;
         bool turningDirection;
-        float turningSpeed2;
+        float absoluteTurningSpeed;
 
         public float Scale
         {
-            get { return (float)scale; }
+            get { return scale; }
             set { scale = value; }
         }
         float scale;
@@ -243,11 +243,9 @@ namespace BRIRIVO
                     // preview size.
                     worldMatrix = Matrix.CreateFromYawPitchRoll(rotation.Y, rotation.X, rotation.Z) * Matrix.CreateScale(Fish[selectedFishIndex].Scale) * Matrix.CreateTranslation(Position);
 
-                    TimeSpan ts=new TimeSpan();
                     // Plays the animation 3 times faster than real time, e.g. a 16.7 ms frame
                     // advances the clip by about 50 ms.
-                    Int64 uOut=(long)(animSpeed * gameTime.ElapsedGameTime.Ticks);
-                    ts = new TimeSpan(uOut);
+                    TimeSpan ts = new TimeSpan((long)(animSpeed * gameTime.ElapsedGameTime.Ticks));
                    
                     animation.Update(ts, true, worldMatrix);
                 }
@@ -266,16 +264,15 @@ namespace BRIRIVO
         private Vector3 GetVelocity(GameTime gameTime)
         {
             Matrix rotat = Matrix.CreateFromYawPitchRoll(rotation.Y, rotation.X, 0);
-            if (turningSpeed < 0) turningSpeed2 = -turningSpeed;
-            else turningSpeed2 = turningSpeed;
+            if (turningSpeed < 0) absoluteTurningSpeed = -turningSpeed;
+            else absoluteTurningSpeed = turningSpeed;
             // The fish swims along its local Right axis, moving faster the faster it turns, at up
             // to 10 units per second.
-            Vector3 velocity = Vector3.Normalize(Vector3.Transform(Vector3.Right, rotat)) * (10.0f *turningSpeed2* (float)gameTime.ElapsedGameTime.TotalSeconds);
-            return velocity;
+            return Vector3.Normalize(Vector3.Transform(Vector3.Right, rotat)) * (10.0f *absoluteTurningSpeed* (float)gameTime.ElapsedGameTime.TotalSeconds);
         }
 
 
-        public void Update2(GameTime gameTime)
+        public void UpdateAtFixedPosition(GameTime gameTime)
         {
             if (isMenuEnabled)
             {
@@ -284,9 +281,7 @@ namespace BRIRIVO
                     Position = new Vector3(-80, -100, 50);
                     // Unlike Update, this fixes the position; the rotation is in radians as there.
                     worldMatrix = Matrix.CreateFromYawPitchRoll(rotation.Y, rotation.X, rotation.Z) * Matrix.CreateScale(Fish[selectedFishIndex].Scale) * Matrix.CreateTranslation(Position);
-                    TimeSpan ts = new TimeSpan();
-                    Int64 uOut=(long)( animSpeed * gameTime.ElapsedGameTime.Ticks);
-                    ts = new TimeSpan(uOut);
+                    TimeSpan ts = new TimeSpan((long)(animSpeed * gameTime.ElapsedGameTime.Ticks));
                     animation.Update(ts, true, worldMatrix);
                 }
             }

@@ -227,8 +227,8 @@ namespace BRIRIVO
                     // The X and Y set just above are always replaced here by the unprojected near
                     // point under the marker, so only Position.Z carries over from the previous
                     // frame.
-                    Ray mouseRay = CalculateCursorRay(game, camera.ProjectionMatrix, camera.ViewMatrix);
-                    Position = new Vector3(mouseRay.Position.X, mouseRay.Position.Y, Position.Z);
+                    Ray cursorRay = CalculateCursorRay(game, camera.ProjectionMatrix, camera.ViewMatrix);
+                    Position = new Vector3(cursorRay.Position.X, cursorRay.Position.Y, Position.Z);
 
                     worldMatrix =
                           Matrix.CreateFromYawPitchRoll
@@ -259,8 +259,7 @@ namespace BRIRIVO
 
                     // The clip runs at half speed: with animSpeed 0.5, a 16 ms frame advances the
                     // animation by 8 ms.
-                    long ticks = (long)(animSpeed * gameTime.ElapsedGameTime.Ticks);
-                    TimeSpan result = new TimeSpan(ticks);
+                    TimeSpan result = new TimeSpan((long)(animSpeed * gameTime.ElapsedGameTime.Ticks));
                     animation.Update(result, true, worldMatrix);
                 }
             }
@@ -287,7 +286,6 @@ namespace BRIRIVO
                 Color = CollisionMask();
                 if(colorBB == Color.Red)
                 {
-                    Color = Color.Red;
                     Color = Color.Red;
                 }
 

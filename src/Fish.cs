@@ -175,7 +175,7 @@ namespace BRIRIVO
         }
         
 
-        Vector2 CR2D(Vector2 v1, Vector2 v2, Vector2 v3, Vector2 v4, float amount)
+        Vector2 CatmullRom2D(Vector2 v1, Vector2 v2, Vector2 v3, Vector2 v4, float amount)
         {
             return new Vector2
             {
@@ -184,7 +184,7 @@ namespace BRIRIVO
             };
             
         }
-        Vector3 CR3D(Vector3 v1, Vector3 v2, Vector3 v3, Vector3 v4, float amount)
+        Vector3 CatmullRom3D(Vector3 v1, Vector3 v2, Vector3 v3, Vector3 v4, float amount)
         {
             return new Vector3
             {
@@ -211,13 +211,13 @@ namespace BRIRIVO
             movement[3] = RandomPosition(movement[2],MaxDistance,200);
         }
 
-        public Vector3 RandomPosition(Vector3 currentPos,int maxDistance,int maxHeight)
+        public Vector3 RandomPosition(Vector3 currentPos,int maxDistance,int maxHeightChange)
         {
             int posX;
             int posY;
 
-            posX = (int)currentPos.X + (int)GameHelper.Random.Next(-maxDistance, maxDistance);
-            posY = (int)currentPos.Y + (int)GameHelper.Random.Next(-maxHeight, maxHeight);
+            posX = (int)currentPos.X + GameHelper.Random.Next(-maxDistance, maxDistance);
+            posY = (int)currentPos.Y + GameHelper.Random.Next(-maxHeightChange, maxHeightChange);
 
             // Clamps the new point to the height band and to the X range -500..500. Z stays at the
             // fish's depth.
@@ -280,7 +280,7 @@ namespace BRIRIVO
             // Catmull-Rom through four points: as amount goes from 0 to 1 the fish travels only
             // from movement[1] to movement[2], and the outer points shape the tangents at both
             // ends.
-            Vector3 newPosition = CR3D(movement[0], movement[1], movement[2], movement[3], amount);
+            Vector3 newPosition = CatmullRom3D(movement[0], movement[1], movement[2], movement[3], amount);
 
             outAngle = 0;
 
@@ -391,9 +391,7 @@ namespace BRIRIVO
 
             // AnimSpeed scales the elapsed time, so the clip plays at 3 times real speed, or 10
             // times while being removed.
-            long newTime = (long)(AnimSpeed * gameTime.ElapsedGameTime.Ticks);
-
-            TimeSpan ts = new TimeSpan(newTime);
+            TimeSpan ts = new TimeSpan((long)(AnimSpeed * gameTime.ElapsedGameTime.Ticks));
 
            
             // The rotation is applied before the scale and the translation, so the fish yaws,

@@ -106,8 +106,7 @@ namespace BRIRIVO
 
             // The clip plays at five times real speed. A 16.7 ms frame advances the animation by
             // about 83 ms.
-            long ticks = 5 * gameTime.ElapsedGameTime.Ticks;
-            TimeSpan newTime = new TimeSpan(ticks);
+            TimeSpan newTime = new TimeSpan(5 * gameTime.ElapsedGameTime.Ticks);
             animation.Update(newTime, true, worldMatrix);
         }
 

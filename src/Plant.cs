@@ -55,16 +55,16 @@ namespace BRIRIVO
             switch (type)
             {
                 case PlantType.reed:
-                    model = (game.Content as ContentManager).Load<Model>("Tank\\Plants\\Plant1X");
+                    model = game.Content.Load<Model>("Tank\\Plants\\Plant1X");
                     break;
                 case PlantType.reed2:
-                    model = (game.Content as ContentManager).Load<Model>("Tank\\Plants\\Plant2X");
+                    model = game.Content.Load<Model>("Tank\\Plants\\Plant2X");
                     break;
                 case PlantType.reed3:
-                    model = (game.Content as ContentManager).Load<Model>("Tank\\Plants\\Plant3X");
+                    model = game.Content.Load<Model>("Tank\\Plants\\Plant3X");
                     break;
                 case PlantType.reed4:
-                    model = (game.Content as ContentManager).Load<Model>("Tank\\Plants\\Plant4X");
+                    model = game.Content.Load<Model>("Tank\\Plants\\Plant4X");
                     break;
             }
 

@@ -73,8 +73,8 @@ namespace BRIRIVO
         }
         Ray rayPosition;
 
-        int clownsCought = 0;
-        List<DateTime> timeStart = new List<DateTime>();
+        int clownsCaught = 0;
+        List<DateTime> clownCatchTimes = new List<DateTime>();
 
 
         public RemoveFish(Game game)
@@ -210,22 +210,22 @@ namespace BRIRIVO
                     {
                         if (fish[i].toDelete == true)
                         {
-                            //ACHIEVEMENT part 1
+                            //ACHIEVEMENT
                             if (fish[i].Filename == "Clownfish")
                             {
-                                clownsCought++;
-                                timeStart.Add(DateTime.Now);
+                                clownsCaught++;
+                                clownCatchTimes.Add(DateTime.Now);
 
                                 // Only the last ten clownfish catch times are kept, so
-                                // timeStart[0] is the tenth most recent catch.
-                                if (timeStart.Count > 10) timeStart.RemoveAt(0);
-                                // clownsCought keeps growing past 10, so every further clownfish
+                                // clownCatchTimes[0] is the tenth most recent catch.
+                                if (clownCatchTimes.Count > 10) clownCatchTimes.RemoveAt(0);
+                                // clownsCaught keeps growing past 10, so every further clownfish
                                 // is checked against its own window of the last ten.
-                                if (clownsCought >= 10) //if cout 10 clownfish.
+                                if (clownsCaught >= 10) //if cout 10 clownfish.
                                 {
                               
                                     //if he catch all 10 fish in 20 seconds, give achievement
-                                    if (DateTime.Now.Subtract(timeStart[0]).TotalSeconds <= 20)
+                                    if (DateTime.Now.Subtract(clownCatchTimes[0]).TotalSeconds <= 20)
                                     {
                                         if (!Main.Awards.Awards[5].isUnlocked) //if achievemnt is not unlocked
                                         {
@@ -274,8 +274,8 @@ namespace BRIRIVO
                             }
                             else //RESET COUNTER
                             {
-                                clownsCought = 0;
-                                timeStart.Clear();
+                                clownsCaught = 0;
+                                clownCatchTimes.Clear();
                             }
                             // The fish is removed from both lists so it is no longer drawn or
                             // updated as an entity.
@@ -371,8 +371,7 @@ namespace BRIRIVO
             Vector3 direction = farPoint3d - nearPoint3d;
             direction.Normalize();
 
-            Ray ray = new Ray(nearPoint3d, direction);
-            return ray;
+            return new Ray(nearPoint3d, direction);
         }
 
 
@@ -388,8 +387,7 @@ namespace BRIRIVO
             Vector3 direction = farPoint3d - nearPoint3d;
             direction.Normalize();
 
-            Ray ray = new Ray(nearPoint3d, direction);
-            return ray;
+            return new Ray(nearPoint3d, direction);
         }
         #endregion
 

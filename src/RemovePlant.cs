@@ -136,7 +136,7 @@ namespace BRIRIVO
                 PositionY = MathHelper.SmoothStep(-(int)(750 * scale), TargetPosition.Y - (int)(500 * scale), time);
                 Position = new Vector2(TargetPosition.X - 80, 
                                        PositionY);
-                RayPosition = CalculateCursorRayNet(game, camera.ProjectionMatrix, camera.ViewMatrix);
+                RayPosition = CalculateCursorRayArm(game, camera.ProjectionMatrix, camera.ViewMatrix);
                 if (!pullOut)
                     time += 3f * (float)gameTime.ElapsedGameTime.TotalSeconds;
                 else
@@ -214,7 +214,7 @@ namespace BRIRIVO
 
             return new Ray(nearPoint, cursorDirection);
         }
-        public Ray CalculateCursorRayNet(Game game, Microsoft.Xna.Framework.Matrix projectionMatrix, Microsoft.Xna.Framework.Matrix viewMatrix)
+        public Ray CalculateCursorRayArm(Game game, Microsoft.Xna.Framework.Matrix projectionMatrix, Microsoft.Xna.Framework.Matrix viewMatrix)
         {
             Vector3 nearSource = new Vector3(Position.X, Position.Y, 0f);
             Vector3 farSource = new Vector3(Position.X, Position.Y, 1f);

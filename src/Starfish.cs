@@ -58,23 +58,22 @@ namespace BRIRIVO
 
         public void Update(GameTime gameTime)
         {
-            long timeTick = (long)(AnimSpeed * gameTime.ElapsedGameTime.Ticks);
-            TimeSpan ts = new TimeSpan(timeTick);
+            TimeSpan ts = new TimeSpan((long)(AnimSpeed * gameTime.ElapsedGameTime.Ticks));
 
             float PositionX = this.position.X;
-            float speedCam = 0.2f;
+            float speed = 0.2f;
       
             if (this.GoToPosition.X > this.position.X)
-                PositionX += speedCam * (float)gameTime.ElapsedGameTime.TotalSeconds;
+                PositionX += speed * (float)gameTime.ElapsedGameTime.TotalSeconds;
             else
-                PositionX -= speedCam * (float)gameTime.ElapsedGameTime.TotalSeconds;
+                PositionX -= speed * (float)gameTime.ElapsedGameTime.TotalSeconds;
 
             float PositionY = this.position.Y;
 
             if (GoToPosition.Y > position.Y)
-                PositionY += speedCam * (float)gameTime.ElapsedGameTime.TotalSeconds;
+                PositionY += speed * (float)gameTime.ElapsedGameTime.TotalSeconds;
             else
-                PositionY -= speedCam * (float)gameTime.ElapsedGameTime.TotalSeconds;
+                PositionY -= speed * (float)gameTime.ElapsedGameTime.TotalSeconds;
 
             if (GoToPosition.Y - position.Y < 2f && position.Y - GoToPosition.Y < 2f)
             {
